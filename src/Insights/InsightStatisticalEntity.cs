@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using Facebook;
+using System.Linq;
+using FBReader.Util;
+
+namespace FBReader.Core.Insights
+{
+    /// <summary>
+    /// Field initialisers do not run on deserialization, so these NonSerialized events are null
+    /// afterwards until someone subscribes.
+    /// </summary>
+    [Serializable()]
+    public class InsightStatisticalEntity
+    {
+        #region Eventhandlers
+        public delegate void EventHandler<in T>(object sender, T e) where T : EventArgs;
+        [field: NonSerialized]
+        public event EventHandler<LogArgs> OnRefreshStart = (sender, e) => { };
+        [field: NonSerialized]
+        public event EventHandler<ErrorArgs> OnRefreshFailure = (sender, e) => { };
+        [field: NonSerialized]
+        public event EventHandler<LogArgs> OnsuccessfulRefresh = (sender, e) => { };
+        #endregion
+
+        #region Properties
+
+        public string Id { get; set; }
+        public string Name { get; set; }
+        /// <summary>
+        /// Holds pairs of end_time text and value, in response order. The constructor does not
+        /// merge entries that repeat an end_time.
+        /// </summary>
+        public List<KeyValuePair<string, object>> Data { get; protected set; }
+
+        #endregion
+
+        #region Constructors
+
+        public InsightStatisticalEntity(string theid, string name)
+        {
+            this.Id = theid;
+            this.Name = name;
+            this.Data = new List<KeyValuePair<string, object>>();
+        }
+
+        /// <summary>
+        /// Every entry must have both value and end_time. One without them throws
+        /// ApplicationException with no message, and the entity is not built.
+        /// </summary>
+        public InsightStatisticalEntity(string theid, string name, JsonArray data)
+            : this(theid, name)
+        {
+            foreach (JsonObject dataItem in data)
+            {
+                if (dataItem.ContainsKey("value") && dataItem.ContainsKey("end_time"))
+                {
+                    object tempResult = null;
+
+                    string date = dataItem["end_time"].ToString();
+
+                    //on blog post insights and others type of insight this is not the first level:
+                    if (dataItem["value"] is JsonArray)
+                    {
+                        JsonArray nestedJA = dataItem["value"] as JsonArray;
+                        if (nestedJA.Count > 0)
+                        {
+                        }
+                    }
+                    else if (dataItem["value"] is JsonObject)
+                    {
+                        // Only top-level keys are copied into a new Dictionary, so nested values
+                        // are still shared with the JSON object.
+                        var tempJ = dataItem["value"] as JsonObject;
+                        Dictionary<string, object> temp = new Dictionary<string, object>(tempJ.Count);
+                        foreach (string key in tempJ.Keys)
+                        {
+                            temp.Add(key, tempJ[key]);
+                        }
+                        tempResult = temp;
+                    }
+                    else
+                    {
+                        // Scalar values are stored exactly as the JSON parser returned them.
+                        tempResult = dataItem["value"];
+                    }
+                    KeyValuePair<string, object> theValue = new KeyValuePair<string, object>(date, tempResult);
+                    this.Data.Add(theValue);
+                }
+                else
+                    throw new ApplicationException();
+            }
+        }
+
+        #endregion
+
+        public void RefreshDataAsyc(DatabaseContainer facebookContainer)
+        {
+
+            OnRefreshStart(this, new LogArgs(string.Format("Refreshing {0} at {1}",
+                                                            this.Name, DateTime.Now)));
+        }
+
+        public void UpdateData(JsonArray data)
+        {
+            foreach (JsonObject item in data)
+            {              
+                
+                if (item.ContainsKey("value") && item.ContainsKey("end_time"))
+                {
+                    long nd;
+                    string date = item["end_time"].ToString();
+
+
+                        nd = long.Parse(item["value"].ToString());
+                        var existingData = Data.SingleOrDefault(i => i.Key.Equals(date));
+                        if (existingData.Key == null)
+                        {
+
+                       
+                        }
+                    
+                    
+                }
+            }
+        }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+    }
+}
