@@ -242,6 +242,26 @@ namespace FBReader.Core
         /// </summary>
         public FacebookStakeholder Belongsto { get; set; }
 
+        string IPost.Type
+        {
+            get { return this.FaceBookType; }
+        }
+
+        string IPost.Picture
+        {
+            get { return this.Columns.ContainsKey("picture") ? this.Columns["picture"].ToString() : string.Empty; }
+        }
+
+        string IPost.Link
+        {
+            get { return this.Columns.ContainsKey("link") ? this.Columns["link"].ToString() : string.Empty; }
+        }
+
+        FacebookStakeholder IPost.BelongsTo
+        {
+            get { return this.Belongsto; }
+        }
+
         /// <summary>
         ///     Html content converted to a string.
         /// </summary>

@@ -357,7 +357,8 @@ namespace FBReader.Core
 			return new DataContractSerializer(typeof(AppSettings), new Type[] {
 				typeof(TimeZoneInfo.AdjustmentRule[]),
 				typeof(TimeZoneInfo.AdjustmentRule),
-				typeof(TimeZoneInfo.TransitionTime)
+				typeof(TimeZoneInfo.TransitionTime),
+				typeof(DayOfWeek)
 			});
 		}
 

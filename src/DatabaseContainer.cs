@@ -347,7 +347,7 @@ namespace FBReader.Core
                 newpost.CommentsReadDate = postsToUpdateWith.CommentsReadDate;
                 newpost.MonitoredDays = postsToUpdateWith.MonitoredDays;
                 newpost.FirstAddedDate = postsToUpdateWith.FirstAddedDate;
-                postsToUpdateWith.SetMonitorStatus(false);
+                postsToUpdateWith.SetMonitorStatus(false, 0);
                 if (deleteOld)
                     feeds.Remove(postsToUpdateWith);
             }
@@ -371,7 +371,7 @@ namespace FBReader.Core
             if (!oldPost.Read && newpost.Read)
                 oldPost.Read = true;
 
-                oldPost.SetMonitorStatus(newpost.DoMonitor);
+                oldPost.SetMonitorStatus(newpost.DoMonitor, newpost.MonitoredDays);
         }
 
         /// <summary>

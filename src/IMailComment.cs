@@ -1,5 +1,4 @@
 using System;
-using Facebook.Schema;
 using FBReader.Core.Interfaces;
 
 namespace FBReader.Core

@@ -50,7 +50,7 @@ namespace FBReader.Core
     /// <summary>
     /// This is the base interface for any post in News Feed
     /// </summary>
-    public interface IPost : IDisplayedInSystemNotification
+    public partial interface IPost : IDisplayedInSystemNotification
     {
         String ID { get; }
         string Creator { get; }

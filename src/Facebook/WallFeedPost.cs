@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+
+namespace FBReader.Core.Facebook
+{
+    [Serializable]
+    public class WallFeedPost : AbstractPost
+    {
+        public WallFeedPost( Dictionary<string, object> postDicItems, FacebookStakeholder fromholder, FacebookStakeholder toholder, FacebookStakeholder belongsto, bool addtoList, IEqualityComparer<IPost> postcomparer, int monitoredDays = 1 )
+        : base( postDicItems, fromholder, toholder, belongsto, addtoList, postcomparer, PostType.WallFeed, monitoredDays )
+        {
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System.Linq;
+using Xunit;
+
+namespace FBReader.Core.Tests
+{
+    public class NewsFeedTests
+    {
+        [Fact]
+        public void NewsFeedIsFiledUnderTheHolderWhoseIdPrefixesThePost()
+        {
+            var container = new DatabaseContainer();
+            bool newItems;
+            var posts = container.ProcessPostsFromUser(Graph.Data("me/home"), null, PostType.NewsFeed, SourceType.FromNewsFeed,
+                true, false, false, false, false, out newItems);
+
+            Assert.True(newItems);
+            Assert.Equal(3, posts.Count);
+            var alice = container.GetAllHolders().Single(h => h.ID == "100");
+            var bob = container.GetAllHolders().Single(h => h.ID == "200");
+            Assert.Equal(new[] { "100_1", "100_2" }, alice.Posts.NewsFeeds.TotalPosts.Select(p => p.ID));
+            Assert.Equal(new[] { "200_3" }, bob.Posts.NewsFeeds.TotalPosts.Select(p => p.ID));
+            Assert.Contains("Bob writes on Alice&#39;s page", alice.Posts.NewsFeeds.TotalPosts[1].HTMLContent);
+        }
+    }
+}
