@@ -340,6 +340,16 @@ namespace FBReader.Core
 
         public static void BackupUser(FacebookStakeholder stakeHolder)
         {
+            foreach (IPost post in stakeHolder.Posts.AllPosts)
+            {
+                updatepost(stakeHolder, post);
+            }
+
+            bool result;
+            string name = DateTime.Now.ToString("-yyyyMMddHHmmss");
+            string backupFileName =
+               Path.Combine(Environment.CurrentDirectory, "Backups", string.Format("{0}{1}.stk", stakeHolder.ID, name));
+            Utils.SerializeToBinaryFile(stakeHolder.Posts, backupFileName, out result);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Facebook;
 using System.Linq;
 using FBReader.Util;
+using System.Threading.Tasks;
 
 namespace FBReader.Core.Insights
 {
@@ -99,6 +100,27 @@ namespace FBReader.Core.Insights
 
             OnRefreshStart(this, new LogArgs(string.Format("Refreshing {0} at {1}",
                                                             this.Name, DateTime.Now)));
+
+            Task.Factory.StartNew(() =>
+            {
+                try
+                {
+                    FacebookClient fbClient = MultiPurposeSingleton<FacebookClient>.UniqueInstance;
+                    fbClient.AccessToken = facebookContainer.FBAutenticationData.AccessToken;
+
+                    var jsonObject = fbClient.Get(this.Id) as JsonObject;
+                    var returnedData = jsonObject.Values.ElementAt(0) as JsonArray;
+                    var entry = returnedData.Cast<JsonObject>().First(itm => itm.ContainsKey("id") && this.Id.Equals(itm["id"]));
+                    UpdateData(entry["values"] as JsonArray);
+
+                    OnsuccessfulRefresh(this, new LogArgs(string.Format("Refreshed {0} at {1}",
+                                                            this.Name, DateTime.Now)));
+                }
+                catch (Exception e)
+                {
+                    OnRefreshFailure(this, new ErrorArgs(e));
+                }
+            });
         }
 
         public void UpdateData(JsonArray data)
@@ -116,8 +138,7 @@ namespace FBReader.Core.Insights
                         var existingData = Data.SingleOrDefault(i => i.Key.Equals(date));
                         if (existingData.Key == null)
                         {
-
-                       
+                            this.Data.Add(new KeyValuePair<string, object>(date, nd));
                         }
                     
                     

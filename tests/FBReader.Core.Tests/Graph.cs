@@ -16,14 +16,34 @@ namespace FBReader.Core.Tests
     {
         public static readonly string Folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "graph");
 
-        static Graph()
+        public static void Use()
         {
             Environment.SetEnvironmentVariable("FACEBOOK_GRAPH_URL", new Uri(Folder + "/").AbsoluteUri);
         }
 
         public static JsonArray Data(string path)
         {
+            Use();
             return (JsonArray)((JsonObject)MultiPurposeSingleton<FacebookClient>.UniqueInstance.Get(path))["data"];
+        }
+    }
+
+    /// <summary>
+    /// Makes a new empty folder the working folder for the test, and restores the old one.
+    /// </summary>
+    public sealed class WorkFolder : IDisposable
+    {
+        private readonly string previous = Environment.CurrentDirectory;
+        public readonly string Path = Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+
+        public WorkFolder()
+        {
+            Environment.CurrentDirectory = Path;
+        }
+
+        public void Dispose()
+        {
+            Environment.CurrentDirectory = previous;
         }
     }
 }
