@@ -10,12 +10,9 @@ namespace FBReader.Core.Tests
         [Fact]
         public void BackupUserWritesTheHolderPostsWithoutHolderLinks()
         {
-            var container = new DatabaseContainer();
-            bool newItems;
-            container.ProcessPostsFromUser(Graph.Data("me/home"), null, PostType.NewsFeed, SourceType.FromNewsFeed,
-                true, false, false, false, false, out newItems);
-            var alice = container.GetAllHolders().Single(h => h.ID == "100");
-            var bob = container.GetAllHolders().Single(h => h.ID == "200");
+            var container = Graph.NewsFeed();
+            var alice = container.Holder("100");
+            var bob = container.Holder("200");
             foreach (var post in alice.Posts.AllPosts)
             {
                 post.FromStakeHolder = bob;

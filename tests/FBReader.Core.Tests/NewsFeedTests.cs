@@ -15,11 +15,16 @@ namespace FBReader.Core.Tests
 
             Assert.True(newItems);
             Assert.Equal(3, posts.Count);
-            var alice = container.GetAllHolders().Single(h => h.ID == "100");
-            var bob = container.GetAllHolders().Single(h => h.ID == "200");
+            var alice = container.Holder("100");
+            var bob = container.Holder("200");
+            Assert.Equal(new[] { "100", "200" }, container.GetAllHolders().Select(h => h.ID));
             Assert.Equal(new[] { "100_1", "100_2" }, alice.Posts.NewsFeeds.TotalPosts.Select(p => p.ID));
             Assert.Equal(new[] { "200_3" }, bob.Posts.NewsFeeds.TotalPosts.Select(p => p.ID));
-            Assert.Contains("Bob writes on Alice&#39;s page", alice.Posts.NewsFeeds.TotalPosts[1].HTMLContent);
+            var onAlicesPage = alice.Posts.NewsFeeds.TotalPosts[1];
+            Assert.Equal("Bob User", onAlicesPage.FromStakeHolderName);
+            Assert.Equal("Alice Page", onAlicesPage.ToStakeHolderName);
+            Assert.Same(alice, onAlicesPage.Belongsto);
+            Assert.Contains("Bob writes on Alice&#39;s page", onAlicesPage.HTMLContent);
         }
     }
 }
