@@ -1804,7 +1804,7 @@ namespace FBReader.Core
                     filename = string.Format("db backup pre 0.1.2.3.0 ({0}).Dat ",i);
                     i++;
                 }
-                File.Copy("DB.dat",filename,true);
+                File.Copy("Db.dat",filename,true);
             }
         }
 

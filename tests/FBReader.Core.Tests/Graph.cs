@@ -95,7 +95,7 @@ namespace FBReader.Core.Tests
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                foreach (var form in Application.OpenForms.Cast<Form>().ToList())
+                foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
                     if (answer(form)) return;
             };
             timer.Start();
@@ -136,7 +136,7 @@ namespace FBReader.Core.Tests
                 var controls = All(form).ToList();
                 var label = controls.FirstOrDefault(c => c is Label && c.Text == "File name:");
                 if (label == null) return false;
-                controls.OfType<ComboBox>().First(c => c.Parent == label.Parent && c.TabIndex > label.TabIndex || c.Top == label.Top).Text = fileName;
+                controls.OfType<ComboBox>().First(c => c.Top == label.Top).Text = fileName;
                 controls.OfType<Button>().First(b => b.Text == "Save").PerformClick();
                 return true;
             });
