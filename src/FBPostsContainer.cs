@@ -112,7 +112,7 @@ namespace FBReader.Core
         public void AddNewPosts(FBPostsContainer other)
         {
             var comparer = new PostIDContentComparer();
-            var current = AllPosts.ToList();
+            var current = AllPosts;
             foreach (var post in other.AllPosts.Where(post => !current.Contains(post, comparer)))
                 AddPost(post, post.PostType);
         }

@@ -38,7 +38,7 @@ namespace Aggregator.Data
 
         public IEnumerable<IRSSPost> GetAllFollowUpPosts()
         {
-            return feeds.SelectMany(feed => feed.GetAllItemsFromCache(false, true)).Where(itm => itm.FollowUp && !itm.IgnoreThisPost).ToList();
+            return feeds.SelectMany(feed => feed.GetAllItemsFromCache(false)).Where(itm => itm.FollowUp).ToList();
         }
 
         public void SerializeToBinaryFile(string fileName)

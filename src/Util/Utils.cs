@@ -124,7 +124,8 @@ namespace FBReader.Util
                 string address = url + (url.Contains("?") ? "&" : "?") + "type=" + size.ToString().ToLowerInvariant();
                 using (var client = new WebClient())
                 using (var stream = new MemoryStream(client.DownloadData(address)))
-                    return new Bitmap(Image.FromStream(stream));
+                using (var image = Image.FromStream(stream))
+                    return new Bitmap(image);
             }
             catch (Exception)
             {

@@ -33,7 +33,7 @@ namespace Facebook
             get { return new KeyValuePair<string, object>(keys[index], values[keys[index]]); }
         }
 
-        public ICollection<string> Keys { get { return keys.ToList(); } }
+        public ICollection<string> Keys { get { return keys.AsReadOnly(); } }
         public ICollection<object> Values { get { return keys.Select(k => values[k]).ToList(); } }
         public int Count { get { return keys.Count; } }
         public bool IsReadOnly { get { return false; } }
