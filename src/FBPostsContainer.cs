@@ -18,10 +18,14 @@ namespace FBReader.Core
         public PostContainer Statuses { get; protected set; }
         public PostContainer Notes { get; protected set; }
 
+        [NonSerialized]
+        private bool postsChanged;
+
         /// <summary>
         /// Set by each add that takes, each delete and ResetLists; cleared once the posts are saved.
+        /// State of this run, not of the file, so a container read from disk starts unchanged.
         /// </summary>
-        public bool PostsChanged { get; set; }
+        public bool PostsChanged { get { return postsChanged; } set { postsChanged = value; } }
 
         /// <summary>
         /// Wall posts first; news posts equal to one of them under PostIDContentComparer are dropped.

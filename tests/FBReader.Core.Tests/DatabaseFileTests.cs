@@ -47,6 +47,9 @@ namespace FBReader.Core.Tests
                 Assert.Equal(2, loaded.GetNotificationsFromCache(false).Count);
                 Assert.Equal("123", loaded.pagesContainer.Pages.Single().PageID);
                 Assert.Equal(3, loaded.GetInboxCount(false));
+                var savedAgain = new System.Collections.Generic.List<string>();
+                loaded.SerializeToBinaryFile("Database.dat", "RSS.dat", savedAgain.Add);
+                Assert.Empty(savedAgain);
                 loaded.AddHolder(new FacebookStakeholder("300", "Carol", null, true, true));
             });
         }
