@@ -886,17 +886,16 @@ namespace FBReader.Core
                 textMessage = EncodeText(this.Columns["story"]) + "<br>";
             }
 
-            // The message goes above the box only when a name exists; otherwise it is placed
-            // inside the box in place of the name link.
-            if (this.Columns.ContainsKey("name"))
+            // The message goes above the box only when a name link is shown; otherwise it is
+            // placed inside the box in place of the name link.
+            if (this.Columns.ContainsKey("name") && this.Columns.ContainsKey("link"))
             {
                 text = text + textMessage;
             }
 
             text += string.Format("<table border=\"0\" cellpadding=\"5\" cellspacing=\"5\" width=\"100%\"><tr><td width=\"100%\" bgcolor=#edeff4 ALIGN={0}>",this.TextAlignment);
-            if (this.Columns.ContainsKey("picture"))
+            if (this.Columns.ContainsKey("picture") && this.Columns.ContainsKey("link"))
             {
-                // Reads "link" whenever a picture exists, so a picture without a link throws here.
                 text = text + HTMLElements.AddImageWithLink(this.Columns["picture"].ToString(), this.Columns["link"].ToString(), HTMLAlignments.GetHTMLTag(this.TextAlignment));
             }
 
@@ -1066,6 +1065,8 @@ namespace FBReader.Core
             {
                 foreach (CommentPost comment in this.Comments)
                 {
+                    if (unreadOnly && comment.Read)
+                        continue;
                     sb.Append(comment + "\n");
                 }
             }

@@ -441,8 +441,8 @@ namespace FBReader.Core
     }
 
     /// <summary>
-    /// Replaces Columns with the fetched profile. On failure Columns keeps its old value and the
-    /// error is shown unless suppressed.
+    /// Replaces Columns with the fetched profile. On failure Columns keeps its old value, the
+    /// error is shown unless suppressed, and the name and picture are not updated.
     /// </summary>
     public void UpdateStakeholderData(bool dontreadsmallpicture, bool suppressedError = false)
     {
@@ -470,7 +470,7 @@ namespace FBReader.Core
           if (o is JsonArray)
           {
             var jsonArray = (o as JsonArray);
-            jsonObject = jsonArray.Cast<JsonObject>().Select(t => Utils.BuildObject(key, t)).ToList();
+            jsonObject = jsonArray.Select(t => Utils.BuildObject(key, t)).ToList();
           }
           else if ((o is JsonObject))
           {
@@ -490,6 +490,7 @@ namespace FBReader.Core
       {
         if (!suppressedError)
           MessageShow.ShowException(this, ex, true);
+        return;
       }
 
       // Name only counts as empty when neither the fetched name nor InitialName is set.

@@ -18,12 +18,11 @@ namespace FBReader.Core {
         }
 
         /// <summary>
-        /// The hash uses ID while Equals uses ToString. Distinct and Contains only match when both
-        /// agree, so equal text under different IDs may not be found.
+        /// The hash uses ToString, as Equals does, so equal text under different IDs is found.
         /// </summary>
         public int GetHashCode(IMailComment obj) {
             if (Object.ReferenceEquals(obj, null)) throw new ArgumentNullException();
-            return obj.ID.GetHashCode();
+            return obj.ToString().GetHashCode();
         }
 
         #endregion

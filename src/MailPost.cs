@@ -83,7 +83,7 @@ namespace FBReader.Core
         bool isread;
         /// <summary>
         /// Getter of this property return isread value
-        /// Setter of this property set isread value and markallasread
+        /// Setter of this property set isread value and marks every comment read or unread with it
         /// </summary>
         public bool Read
         {
@@ -95,8 +95,10 @@ namespace FBReader.Core
             set
             {
                 isread = value;
-                // Setting false still marks every comment read, so Read then returns true.
-                MarkAllAsRead();
+                if (value)
+                    MarkAllAsRead();
+                else
+                    Conversation.ForEach(itm => itm.Read = false);
             }
         }
 

@@ -173,10 +173,10 @@ namespace FBReader.Core
                 temparea = EncodedColumn("message") + "<br>";
             else if (Columns.ContainsKey("story"))
                 temparea = EncodedColumn("story") + "<br>";
-            if (Columns.ContainsKey("name"))
+            if (Columns.ContainsKey("name") && Columns.ContainsKey("link"))
                 templink += temparea;
             templink += "<table border=\"1\" cellpadding=\"5\" cellspacing=\"5\" width=\"100%\"><tr><td width=\"20%\">";
-            if (Columns.ContainsKey("picture"))
+            if (Columns.ContainsKey("picture") && Columns.ContainsKey("link"))
                 templink += HTMLElements.AddImageWithLink(Columns["picture"].ToString(), Columns["link"].ToString(), HTMLAlignments.GetHTMLTag(AlignmentOptions.Left));
             templink += "</td><td>";
             if (Columns.ContainsKey("name") && Columns.ContainsKey("link"))
@@ -206,9 +206,9 @@ namespace FBReader.Core
                 templink += EncodedColumn("caption") + "<br>";
             templink += "<table border=\"1\" cellpadding=\"5\" cellspacing=\"5\" width=\"100%\"><tr><td width=\"20%\">";
             if (Columns.ContainsKey("picture"))
-                templink += HTMLElements.AddImageWithLink(Columns["picture"].ToString(), Columns["link"].ToString(), HTMLAlignments.GetHTMLTag(AlignmentOptions.Left)) +
+                templink += (Columns.ContainsKey("link") ? HTMLElements.AddImageWithLink(Columns["picture"].ToString(), Columns["link"].ToString(), HTMLAlignments.GetHTMLTag(AlignmentOptions.Left)) : HTMLElements.AddImage(Columns["picture"].ToString(), "", HTMLAlignments.GetHTMLTag(AlignmentOptions.Left))) +
                 "</td><td>";
-            if (Columns.ContainsKey("name"))
+            if (Columns.ContainsKey("name") && Columns.ContainsKey("link"))
                 templink += HTMLElements.AddLink(Columns["name"].ToString(), Columns["link"].ToString());
             if (Columns.ContainsKey("caption"))
                 templink += "<br>" + EncodedColumn("caption") + "<br>";

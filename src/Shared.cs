@@ -1,3 +1,4 @@
+using System.Net;
 using System.Windows.Forms;
 
 namespace FBReader.Core
@@ -47,9 +48,9 @@ namespace FBReader.Core
         public static string openDirectLink(string link, int heigth)
         {
             // The first column takes the remaining width and the second is heigth pixels wide. For
-            // example, 200 gives cols=*,200. The link is inserted unescaped, and both frames share
-            // the name "top".
-            return string.Format("<frameset cols=*,{0}><frame src=\"{1}\" name=\"top\"><frame src=\"http://banner.example/banner730x90.html\" name=\"top\"></frameset>", heigth, link);
+            // example, 200 gives cols=*,200. The link is HTML-encoded into the attribute, and both
+            // frames share the name "top".
+            return string.Format("<frameset cols=*,{0}><frame src=\"{1}\" name=\"top\"><frame src=\"http://banner.example/banner730x90.html\" name=\"top\"></frameset>", heigth, WebUtility.HtmlEncode(link));
         }
     }
 }

@@ -911,9 +911,9 @@ namespace FBReader.Core
                 if (data == null) return;
 
                 // Keys and Values are read by the same index, so each value stays paired with its
-                // own key. Arrays become lists of dictionaries and nested objects go through
-                // Utils.BuildObject. A duplicate key would make Add throw and land in the catch
-                // block.
+                // own key. Arrays become lists of dictionaries (a plain element as { key: element })
+                // and nested objects go through Utils.BuildObject. A duplicate key would make Add
+                // throw and land in the catch block.
                 for (int i = 0; i < data.Keys.Count; i++)
                 {
                     var tests = data.Values.ElementAt(i);
@@ -921,9 +921,7 @@ namespace FBReader.Core
                     if (tests is JsonArray)
                     {
                         var txtstest = tests as JsonArray;
-                        // Every array element is cast to JsonObject, so an array of plain values
-                        // throws here and the Columns update is abandoned.
-                        var list2 = txtstest.Cast<JsonObject>().Select(t =>(Dictionary<string, object>) Utils.BuildObject(t)).ToList();
+                        var list2 = txtstest.Select(t => Utils.BuildObject(data.Keys.ElementAt(i), t)).ToList();
                         test = list2;
                     }
                     else if (tests is JsonObject)

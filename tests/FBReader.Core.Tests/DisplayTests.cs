@@ -22,7 +22,7 @@ namespace FBReader.Core.Tests
             string video = posts[0].HTMLContent, link = posts[1].HTMLContent, photo = posts[2].HTMLContent,
                 swf = posts[3].HTMLContent, story = posts[4].HTMLContent, picture = posts[5].HTMLContent;
 
-            Assert.Contains("http://www.facebook.com/permalink.php?story_fbid=10&id=100", video);
+            Assert.Contains("http://www.facebook.com/permalink.php?story_fbid=10&amp;id=100", video);
             Assert.Contains("(<a href=\"http://video.example/v\"><font color=\"ffffff\">Source</font></a>)", video);
             Assert.Contains("From/By: <a href=\"http://www.facebook.com/alicepage\">Alice Page</a>", video);
             Assert.Contains("Belongs to: <a href=\"http://www.facebook.com/alicepage\">Alice Page</a>", video);
@@ -31,6 +31,9 @@ namespace FBReader.Core.Tests
             Assert.Contains("video caption<br>video description", video);
             Assert.Contains("Alice Page shared a link<br>", link);
             Assert.Contains("<a href=\"http://news.example/article\">An article</a>", link);
+            posts[1].Columns.Remove("link");
+            link = posts[1].HTMLContent;
+            Assert.DoesNotContain("pics.example/l.jpg", link);
             Assert.Contains("Our new photo<br>", photo);
             Assert.Contains("<a href=\"http://www.facebook.com/photo.php?fbid=1\">Spring album</a>", photo);
             Assert.Contains("A flash toy<br>", swf);
@@ -61,7 +64,7 @@ namespace FBReader.Core.Tests
 
             Assert.Equal("A note", note.Title);
             Assert.StartsWith("<table border=\"0\" cellpadding=\"5\" cellspacing=\"5\" width=\"100%\" font size=\"15\"", note.HTMLContent);
-            Assert.Contains("story_fbid=800&id=100", note.HTMLContent);
+            Assert.Contains("story_fbid=800&amp;id=100", note.HTMLContent);
             Assert.Equal("http://www.facebook.com/permalink.php?story_fbid=10&id=100", posts[0].FacebookLink);
             var container = Graph.NewsFeed();
             var alice = container.Holder("100");

@@ -61,7 +61,10 @@ namespace FBReader.Core.Tests
             var thread = container.ProcessInboxPosts(Graph.Data("me/inbox")).Single();
 
             thread.Read = false;
+            Assert.False(thread.Read);
+            Assert.Equal(3, thread.TotalUnread);
 
+            thread.Read = true;
             Assert.True(thread.Read);
             Assert.Equal(0, thread.TotalUnread);
             Assert.Single(container.GetInboxItems(false));

@@ -63,6 +63,7 @@ namespace FBReader.Core.Tests
             Assert.Contains("BidVertiser.dbm?pid=YOUR_BIDVERTISER_PID", Shared.BidVertizerAd);
             Assert.Contains("ch_width = 300;ch_height = 250;", Shared.ChitikaAd(300, 250));
             Assert.StartsWith("<frameset cols=*,200><frame src=\"http://news.example/a\" name=\"top\">", Shared.openDirectLink("http://news.example/a", 200));
+            Assert.StartsWith("<frameset cols=*,200><frame src=\"http://news.example/a?x=1&amp;y=&quot;2&quot;\" name=\"top\">", Shared.openDirectLink("http://news.example/a?x=1&y=\"2\"", 200));
         }
     }
 }
