@@ -400,14 +400,14 @@ namespace FBReader.Core
 					// Reporting is delegated to MessageShow with suppressError passed on. The
 					// application then goes on with defaults instead of failing to start.
 					MessageShow.ShowException("AppSettingsLoader", te, suppressError);
-					CoreShared.ApplicationSettings = new AppSettings();
+					CoreShared.ApplicationSettings = new AppSettings { Location = perUser ? FileLocations.PerUser : FileLocations.ForAllUsers };
 					return CoreShared.ApplicationSettings;
 				}
 
 			}
 			else
 			{				
-				CoreShared.ApplicationSettings = new AppSettings();
+				CoreShared.ApplicationSettings = new AppSettings { Location = perUser ? FileLocations.PerUser : FileLocations.ForAllUsers };
 				return CoreShared.ApplicationSettings;
 			}
 		}
@@ -1153,7 +1153,7 @@ namespace FBReader.Core
 				
 					return Path.Combine(
 						Environment.GetFolderPath(Environment.SpecialFolder.UserProfile),
-							@"AppData\local\Contoso FAcebook eader\RSS Feeds.dat");
+							@"AppData\local\Contoso FaceBook Reader\RSS Feeds.dat");
 				}
 			}
 

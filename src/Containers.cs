@@ -593,7 +593,7 @@ namespace FBReader.Core
 
                 if (obj.ContainsKey("unread")) unread = int.Parse(obj["unread"].ToString());
 
-                if (obj.ContainsKey("unread")) total = int.Parse(obj["unread"].ToString());
+                if (obj.ContainsKey("unseen")) total = int.Parse(obj["unseen"].ToString());
 
                 if (obj.ContainsKey("updated_time")) lastUpdatedTime = Utils.ParseDate(obj["updated_time"].ToString());
 
@@ -822,12 +822,12 @@ namespace FBReader.Core
             if (Notifications != null)
                 count =
                     Notifications.GetAllItemsFromCache(unreadonly, false)
-                                 .Where(itm => itm.Read == false && (itm.DisplayedInSystemNotification == false || itm.DisplayedInSystemNotification != notdisplayedInSystemNotificaionOnly))
+                                 .Where(itm => (!unreadonly || itm.Read == false) && (itm.DisplayedInSystemNotification == false || itm.DisplayedInSystemNotification != notdisplayedInSystemNotificaionOnly))
                                  .Count();
 
             if (PagesNotifications != null)
             {
-                count += PagesNotifications.Sum(feed => feed.GetAllItemsFromCache(unreadonly, false).Where(itm => itm.Read == false && (itm.DisplayedInSystemNotification == false || itm.DisplayedInSystemNotification != notdisplayedInSystemNotificaionOnly)).Count());
+                count += PagesNotifications.Sum(feed => feed.GetAllItemsFromCache(unreadonly, false).Where(itm => (!unreadonly || itm.Read == false) && (itm.DisplayedInSystemNotification == false || itm.DisplayedInSystemNotification != notdisplayedInSystemNotificaionOnly)).Count());
             }
 
             return count;
@@ -933,7 +933,7 @@ namespace FBReader.Core
             if (count == -1)
                 count = result.Count();
 
-            result = result.Where(itm => itm.DisplayedInSystemNotification == false).OrderByDescending(itm => itm.CreatedOrUpdatedDate).Take(count).ToList();
+            result = result.Where(itm => !doMarkAsShown || itm.DisplayedInSystemNotification == false).OrderByDescending(itm => itm.CreatedOrUpdatedDate).Take(count).ToList();
 
             if (doMarkAsShown)
             {

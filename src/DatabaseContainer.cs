@@ -213,9 +213,8 @@ namespace FBReader.Core
                     holder = GetHolder(id);
                     if (holder == null)
                     {
-                        // An empty id yields a null holder from a news feed, and callers
-                        // dereference fromHolder.ID, so a post without a usable "from" throws in
-                        // ProcessPostsFromUser.
+                        // An empty id yields a null holder from a news feed, and
+                        // ProcessPostsFromUser skips a post without a usable "from".
                         if (!string.IsNullOrEmpty(id))
                         {
                             holder = new FacebookStakeholder(id, name, category, (dontSaveHolder || (type.Equals("to"))),
@@ -412,11 +411,9 @@ namespace FBReader.Core
 
             foreach (JsonObject jsonObject in webPosts)
             {
-            // Once content identity is requested, the comparers stay content-based for all
-            // following items. The comparer may also have been swapped to comparerPages by a
-            // previous item, and that carries over as well.
-            if (isPostIdentityContent)
-                comparer = new PostIDContentComparer();
+            // Each item starts from the people comparer; a page's item swaps it to comparerPages
+            // below for that item only.
+            comparer = isPostIdentityContent ? (IEqualityComparer<IPost>)new PostIDContentComparer() : new PostIDComparer();
 
             if (isPostIdentityContentPages)
                 comparerPages = new PostIDContentComparer();
@@ -438,6 +435,9 @@ namespace FBReader.Core
                 {
                     case PostType.NewsFeed:
                     fromHolder = GetAndCreateIfNeededStakeHolder(dict, sourceType, "from"); // The person/page that posted the news feed (may or may not save person in databsae)
+                    // A post without a usable sender has no holder to be filed under, so it is skipped.
+                    if (fromHolder == null)
+                        continue;
                     toHolder = GetAndCreateIfNeededStakeHolder(dict, sourceType, "to") ?? fromHolder; // whom the posted the news feed post to (person/page/group) (saves person if owner of news feed)
                     
                     // this is the second part
@@ -476,6 +476,8 @@ namespace FBReader.Core
                         break;
                     case PostType.WallFeed:
                         fromHolder = GetAndCreateIfNeededStakeHolder(dict, sourceType, "from");
+                        if (fromHolder == null)
+                            continue;
                         toHolder = GetAndCreateIfNeededStakeHolder(dict, sourceType, "to") ?? fromHolder;
                         // Update to the person/page whom the wall feed post was made on and add it to the databse if its you
                         relatedHolder = holder;
@@ -766,7 +768,7 @@ namespace FBReader.Core
                 if (owner == null)
                 {
                     // does not look good but we might have an account that is not valid (e.g group etc.)
-                    owner = tos.Last() ?? 
+                    owner = tos.LastOrDefault() ?? 
                             new FacebookStakeholder("0", "Facebook news feed reader", null, true, true);
                 }
 
@@ -774,9 +776,7 @@ namespace FBReader.Core
 
                 if (jsonObject.ContainsKey("unread")) unreadCount = int.Parse(jsonObject["unread"].ToString());
 
-                // The unseen count is read from the same "unread" field, so both counts are always
-                // equal.
-                if (jsonObject.ContainsKey("unread")) unseenCount = int.Parse(jsonObject["unread"].ToString());
+                if (jsonObject.ContainsKey("unseen")) unseenCount = int.Parse(jsonObject["unseen"].ToString());
 
                 if (jsonObject.ContainsKey("updated_time")) update = Utils.ParseDate(jsonObject["updated_time"].ToString());
 
@@ -1458,10 +1458,9 @@ namespace FBReader.Core
             StakeholdersLock.EnterReadLock();
             try
             {
-                // Where is lazy, so the lock covers only building the query. The list is actually
-                // enumerated after the read lock is released, and the caller is not protected
-                // against concurrent AddHolder or DeleteStakeHolder.
-                return Stakeholders.Where(holder => holder.Disabled == false);
+                // The list is taken inside the read lock, so a concurrent AddHolder or
+                // DeleteStakeHolder does not change it while the caller enumerates.
+                return Stakeholders.Where(holder => holder.Disabled == false).ToList();
             }
             finally
             {
@@ -1474,9 +1473,8 @@ namespace FBReader.Core
             StakeholdersLock.EnterReadLock();
             try
             {
-                // Same lazy-evaluation caveat as GetActiveStakeholder: the filter runs when the
-                // caller enumerates, outside the lock.
-                return Stakeholders.Where(holder => holder.Disabled == false && (holder.IsLikesRefreshNeeded || holder.IsNotesRefreshNeeded || holder.IsStatusesRefreshNeeded || holder.IsPhotosRefreshNeeded || holder.IsWallFeedRefreshNeeded));
+                // Taken inside the read lock, as in GetActiveStakeholder.
+                return Stakeholders.Where(holder => holder.Disabled == false && (holder.IsLikesRefreshNeeded || holder.IsNotesRefreshNeeded || holder.IsStatusesRefreshNeeded || holder.IsPhotosRefreshNeeded || holder.IsWallFeedRefreshNeeded)).ToList();
             }
             finally
             {

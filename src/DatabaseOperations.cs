@@ -56,9 +56,11 @@ namespace FBReader.Core
             {
 
                 bool result;
-                // The save outcome in result is not checked, so the posts below are cleared and
-                // success is shown even if writing the file failed.
+                // result is true when writing the file failed: the error has been shown, and the
+                // posts are kept.
                 holders.SerializeToBinaryFile(fileName, out result, false);
+                if (result)
+                    return;
 
                 // With the flag set, ResetLists clears each exported holder in memory after the
                 // list file is written.
@@ -94,10 +96,10 @@ namespace FBReader.Core
                    Path.Combine(Environment.CurrentDirectory, "Backups", string.Format("{0}{1}.stk", holder.ID, name));
 
                 // Posts are saved before any removal below, so with the flag set, the backup file
-                // still holds the posts that are about to be cleared.
+                // still holds the posts that are about to be cleared; a failed save removes none.
                 DatabaseContainer.SaveHolderPosts(holder, holderPath, backupFileName, out result, comparer, callback);
 
-                if (deletePostsAfterExport)
+                if (deletePostsAfterExport && !result)
                 {
                     // Posts dated exactly at cutOffDate are removed too, because the test is less
                     // than or equal.

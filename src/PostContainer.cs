@@ -55,7 +55,7 @@ namespace FBReader.Core {
     #region Functions
 
     public bool AddPost(IPost post) {
-      // Locking on this serializes adds. Readers and DeletePost do not take the lock.
+      // Locking on this serializes adds and deletes. Readers do not take the lock.
       lock(this) {
         if(Posts == null) Posts = new List<IPost>();
         Posts.Add(post);
@@ -82,7 +82,9 @@ namespace FBReader.Core {
 
     public void DeletePost(IPost post) {
       // Removal uses default equality and removes only the first match.
-      if(Posts != null && Posts.Contains(post)) Posts.Remove(post);
+      lock(this) {
+        if(Posts != null && Posts.Contains(post)) Posts.Remove(post);
+      }
     }
 
     #endregion

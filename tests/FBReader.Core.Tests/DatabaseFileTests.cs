@@ -114,6 +114,11 @@ namespace FBReader.Core.Tests
                 Assert.Equal(new[] { "100", "200" }, Utils.DeSerializeBinaryFile<System.Collections.Generic.List<FacebookStakeholder>>(file).Select(h => h.ID));
                 Assert.Equal(3, holders.Sum(h => h.Posts.TotalAllPostsCount));
 
+                File.WriteAllText("blocked", "a file where a folder is wanted");
+                shown = Dialogs.SaveAs(Path.Combine(folder.Path, "blocked", "holders.lst"), () => DatabaseOperations.Export(container, new AppSettings(), holders, true));
+                Assert.DoesNotContain("List was saved", shown);
+                Assert.Equal(3, holders.Sum(h => h.Posts.TotalAllPostsCount));
+
                 Dialogs.SaveAs(file + "2", () => DatabaseOperations.Export(container, new AppSettings(), holders, true));
                 Assert.Equal(0, holders.Sum(h => h.Posts.TotalAllPostsCount));
             });
@@ -128,6 +133,10 @@ namespace FBReader.Core.Tests
                 var alice = container.Holder("100");
                 Graph.Read(container, "100/feed", alice, PostType.WallFeed);
                 bool finished = false;
+                File.WriteAllText("Backups", "a file where a folder is wanted");
+                Dialogs.Answer(() => DatabaseOperations.Archive(new[] { alice }.ToList(), new DateTime(2012, 5, 12, 10, 0, 0), true, null, null));
+                Assert.Equal(8, alice.Posts.AllPosts.Count());
+                File.Delete("Backups");
 
                 DatabaseOperations.Archive(new[] { alice }.ToList(), new DateTime(2012, 5, 12, 10, 0, 0), true, null, () => finished = true);
 

@@ -27,6 +27,12 @@ namespace FBReader.Core.Tests
             Assert.Contains("Hello Bob", thread.GetConversation(false, true));
             Assert.True(thread.IsConversationContains("HOW ARE"));
             Assert.False(thread.IsConversationContains("goodbye"));
+
+            var unknown = Graph.Data("me/inbox");
+            ((JsonObject)unknown[0]).Remove("from");
+            ((JsonObject)unknown[0]).Remove("to");
+            ((JsonObject)unknown[0])["id"] = "t2";
+            Assert.Equal("0", new DatabaseContainer().ProcessInboxPosts(unknown).Single().From.ID);
         }
 
         [Fact]

@@ -25,6 +25,12 @@ namespace FBReader.Core.Tests
             Assert.Equal("Alice Page", onAlicesPage.ToStakeHolderName);
             Assert.Same(alice, onAlicesPage.Belongsto);
             Assert.Contains("Bob writes on Alice&#39;s page", onAlicesPage.HTMLContent);
+
+            var withoutSender = Graph.Data("me/home");
+            ((global::Facebook.JsonObject)withoutSender[0]).Remove("from");
+            posts = new DatabaseContainer().ProcessPostsFromUser(withoutSender, null, PostType.NewsFeed, SourceType.FromNewsFeed,
+                true, false, false, false, false, out newItems);
+            Assert.Equal(new[] { "100_2", "200_3" }, posts.Select(p => p.ID));
         }
     }
 }

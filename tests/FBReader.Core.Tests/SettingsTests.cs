@@ -31,6 +31,19 @@ namespace FBReader.Core.Tests
         }
 
         [Fact]
+        public void PerUserSettingsWithoutAFileStayPerUserBesideTheirFeedsFile()
+        {
+            try
+            {
+                var settings = AppSettings.LoadSettings(true, true);
+
+                Assert.Equal(AppSettings.FileLocations.PerUser, settings.Location);
+                Assert.Equal(settings.SettingsFilePath.Replace("settings.dat", "RSS Feeds.dat"), new AppSettings.RSSSettings(AppSettings.FileLocations.PerUser).FileName);
+            }
+            finally { CoreShared.ApplicationSettings = null; }
+        }
+
+        [Fact]
         public void ConstructorSetsDefaultsAndColumnSets()
         {
             var settings = new AppSettings();
