@@ -24,8 +24,8 @@ namespace FBReader.Core {
       // Any download failure is shown through MessageShow instead of being thrown. In that case
       // result keeps its previous value.
       try {
-        WebClient client = new WebClient();
-        result = client.DownloadString(url);
+        using(WebClient client = new WebClient())
+          result = client.DownloadString(url);
       }
       catch(Exception ex) {
         MessageShow.ShowException("PageStatistics", ex, false);

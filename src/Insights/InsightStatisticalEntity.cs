@@ -9,7 +9,7 @@ namespace FBReader.Core.Insights
 {
     /// <summary>
     /// Field initialisers do not run on deserialization, so these NonSerialized events are null
-    /// afterwards until someone subscribes.
+    /// afterwards until someone subscribes; they are raised only when set.
     /// </summary>
     [Serializable()]
     public class InsightStatisticalEntity
@@ -98,7 +98,8 @@ namespace FBReader.Core.Insights
         public void RefreshDataAsyc(DatabaseContainer facebookContainer)
         {
 
-            OnRefreshStart(this, new LogArgs(string.Format("Refreshing {0} at {1}",
+            if (OnRefreshStart != null)
+                OnRefreshStart(this, new LogArgs(string.Format("Refreshing {0} at {1}",
                                                             this.Name, DateTime.Now)));
 
             Task.Factory.StartNew(() =>
@@ -113,12 +114,14 @@ namespace FBReader.Core.Insights
                     var entry = returnedData.Cast<JsonObject>().First(itm => itm.ContainsKey("id") && this.Id.Equals(itm["id"]));
                     UpdateData(entry["values"] as JsonArray);
 
-                    OnsuccessfulRefresh(this, new LogArgs(string.Format("Refreshed {0} at {1}",
+                    if (OnsuccessfulRefresh != null)
+                        OnsuccessfulRefresh(this, new LogArgs(string.Format("Refreshed {0} at {1}",
                                                             this.Name, DateTime.Now)));
                 }
                 catch (Exception e)
                 {
-                    OnRefreshFailure(this, new ErrorArgs(e));
+                    if (OnRefreshFailure != null)
+                        OnRefreshFailure(this, new ErrorArgs(e));
                 }
             });
         }

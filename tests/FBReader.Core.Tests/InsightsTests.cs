@@ -109,6 +109,7 @@ namespace FBReader.Core.Tests
                 Assert.Equal(10L, loaded.Pages[0].Data.Single().Data.Single().Value);
                 loaded.Pages[0].ProcessData(Graph.Data("123/insights/page_fans/lifetime"));
                 Assert.Equal(2, loaded.Pages[0].Data.Single().Data.Count);
+                Assert.Equal("success", Refresh(loaded.Pages[0].Data.Single()));
             }
         }
     }
