@@ -4,15 +4,16 @@ using Facebook;
 using System.Linq;
 using FBReader.Util;
 using System.Threading.Tasks;
+using System.Runtime.Serialization;
 
 namespace FBReader.Core.Insights
 {
     /// <summary>
-    /// Field initialisers do not run on deserialization, so these NonSerialized events are null
-    /// afterwards until someone subscribes; they are raised only when set.
+    /// Field initialisers do not run on deserialization, so these NonSerialized events get their
+    /// empty handlers back in OnDeserialization.
     /// </summary>
     [Serializable()]
-    public class InsightStatisticalEntity
+    public class InsightStatisticalEntity : IDeserializationCallback
     {
         #region Eventhandlers
         public delegate void EventHandler<in T>(object sender, T e) where T : EventArgs;
@@ -98,8 +99,7 @@ namespace FBReader.Core.Insights
         public void RefreshDataAsyc(DatabaseContainer facebookContainer)
         {
 
-            if (OnRefreshStart != null)
-                OnRefreshStart(this, new LogArgs(string.Format("Refreshing {0} at {1}",
+            OnRefreshStart(this, new LogArgs(string.Format("Refreshing {0} at {1}",
                                                             this.Name, DateTime.Now)));
 
             Task.Factory.StartNew(() =>
@@ -114,14 +114,12 @@ namespace FBReader.Core.Insights
                     var entry = returnedData.Cast<JsonObject>().First(itm => itm.ContainsKey("id") && this.Id.Equals(itm["id"]));
                     UpdateData(entry["values"] as JsonArray);
 
-                    if (OnsuccessfulRefresh != null)
-                        OnsuccessfulRefresh(this, new LogArgs(string.Format("Refreshed {0} at {1}",
+                    OnsuccessfulRefresh(this, new LogArgs(string.Format("Refreshed {0} at {1}",
                                                             this.Name, DateTime.Now)));
                 }
                 catch (Exception e)
                 {
-                    if (OnRefreshFailure != null)
-                        OnRefreshFailure(this, new ErrorArgs(e));
+                    OnRefreshFailure(this, new ErrorArgs(e));
                 }
             });
         }
@@ -152,6 +150,13 @@ namespace FBReader.Core.Insights
         public override string ToString()
         {
             return Name;
+        }
+
+        public void OnDeserialization(object sender)
+        {
+            OnRefreshStart = (s, e) => { };
+            OnRefreshFailure = (s, e) => { };
+            OnsuccessfulRefresh = (s, e) => { };
         }
     }
 }
