@@ -55,11 +55,10 @@ namespace FBReader.Core
             if (!string.IsNullOrEmpty(fileName))
             {
 
-                bool result;
-                // result is true when writing the file failed: the error has been shown, and the
-                // posts are kept.
-                holders.SerializeToBinaryFile(fileName, out result, false);
-                if (result)
+                bool hasErrors;
+                // When writing the file failed, the error has been shown and the posts are kept.
+                holders.SerializeToBinaryFile(fileName, out hasErrors, false);
+                if (hasErrors)
                     return;
 
                 // With the flag set, ResetLists clears each exported holder in memory after the
@@ -83,23 +82,23 @@ namespace FBReader.Core
         public static void Archive(List<FacebookStakeholder> holders,
             DateTime cutOffDate, bool deletePostsAfterExport, Action<string> callback, Action finishedCallBack)
         {
-            bool result;
+            bool hasErrors;
 
             PostIDContentComparer comparer = new PostIDContentComparer();
             foreach (var holder in holders)
             {
                 // Every holder in this loop takes its own timestamp, so backup names in one run
                 // can differ by a second.
-                string name = DateTime.Now.ToString("-yyyyMMddHHmmss");
+                string timeStamp = DateTime.Now.ToString("-yyyyMMddHHmmss");
                 string holderPath = Path.Combine(Environment.CurrentDirectory, "primary", holder.ID + ".stk");
                 string backupFileName =
-                   Path.Combine(Environment.CurrentDirectory, "Backups", string.Format("{0}{1}.stk", holder.ID, name));
+                   Path.Combine(Environment.CurrentDirectory, "Backups", string.Format("{0}{1}.stk", holder.ID, timeStamp));
 
                 // Posts are saved before any removal below, so with the flag set, the backup file
                 // still holds the posts that are about to be cleared; a failed save removes none.
-                DatabaseContainer.SaveHolderPosts(holder, holderPath, backupFileName, out result, comparer, callback);
+                DatabaseContainer.SaveHolderPosts(holder, holderPath, backupFileName, out hasErrors, comparer, callback);
 
-                if (deletePostsAfterExport && !result)
+                if (deletePostsAfterExport && !hasErrors)
                 {
                     // Posts dated exactly at cutOffDate are removed too, because the test is less
                     // than or equal.
@@ -141,8 +140,7 @@ namespace FBReader.Core
         {
 
             // Without a database file on disk there is nothing to back up, so no rule is checked.
-            bool translateTofile = File.Exists(Settings.AppFaceBookSettings.FileName);
-            if (!translateTofile)
+            if (!File.Exists(Settings.AppFaceBookSettings.FileName))
             {
                 return false;
             }
@@ -150,15 +148,13 @@ namespace FBReader.Core
             // Integer division floors to whole megabytes, so a 1.9 MB file counts as 1 and
             // BackupFileSizeValue is compared in MB.
             long filesize = new FileInfo(Settings.AppFaceBookSettings.FileName).Length / 1024 / 1024;
-            var TotalProducts = FaceBookContainer.GetAllHolders().Sum(itm => itm.Posts.TotalAllPostsCount);
+            var totalPosts = FaceBookContainer.GetAllHolders().Sum(itm => itm.Posts.TotalAllPostsCount);
 
             // Any one enabled rule is enough. For example, with BackupDays on, BackupDaysValue 7
             // and LastBackup on the 1st, a backup is due from the same time on the 8th onward.
-            bool result = (Settings.DbSettings.BackupDays && Settings.DbSettings.LastBackup.AddDays(Settings.DbSettings.BackupDaysValue) <= DateTime.Now)
+            return (Settings.DbSettings.BackupDays && Settings.DbSettings.LastBackup.AddDays(Settings.DbSettings.BackupDaysValue) <= DateTime.Now)
                        || (Settings.DbSettings.BackupFileSize && filesize >= Settings.DbSettings.BackupFileSizeValue)
-                     || (Settings.DbSettings.BackupPostCount && TotalProducts >= Settings.DbSettings.BackupPostCountValue);
-
-            return result;
+                     || (Settings.DbSettings.BackupPostCount && totalPosts >= Settings.DbSettings.BackupPostCountValue);
 
         }
 
@@ -189,22 +185,22 @@ namespace FBReader.Core
                     // LastBackup moves only after the file is written; if serialization throws,
                     // the catch returns false and the date-based rule stays due.
                     Settings.DbSettings.LastBackup = DateTime.Now;
-                    int ALL = 0;
+                    int postsToKeep = 0;
                     if (Settings.DbSettings.DeletePostsAfterBackup)
                     {
                         var allholders = FaceBookContainer.GetAllHolders();
                         foreach (var holder in allholders)
                         {
-                            // ALL is 0, so each RemoveRange takes the whole count and empties
-                            // every post list of every holder in the live container; Math.Max
-                            // keeps the count from going negative if ALL is raised above a list's
-                            // size.
-                            holder.Posts.WallFeeds.TotalPosts.RemoveRange(0, Math.Max(0, holder.Posts.WallFeeds.TotalPostsCount - ALL));
-                            holder.Posts.Statuses.TotalPosts.RemoveRange(0, Math.Max(0, holder.Posts.Statuses.TotalPostsCount - ALL));
-                            holder.Posts.Photos.TotalPosts.RemoveRange(0, Math.Max(0, holder.Posts.Photos.TotalPostsCount - ALL));
-                            holder.Posts.Notes.TotalPosts.RemoveRange(0, Math.Max(0, holder.Posts.Notes.TotalPostsCount - ALL));
-                            holder.Posts.NewsFeeds.TotalPosts.RemoveRange(0, Math.Max(0, holder.Posts.NewsFeeds.TotalPostsCount - ALL));
-                            holder.Posts.Likes.TotalPosts.RemoveRange(0, Math.Max(0, holder.Posts.Likes.TotalPostsCount - ALL));
+                            // postsToKeep is 0, so each RemoveRange takes the whole count and
+                            // empties every post list of every holder in the live container;
+                            // Math.Max keeps the count from going negative if postsToKeep is
+                            // raised above a list's size.
+                            holder.Posts.WallFeeds.TotalPosts.RemoveRange(0, Math.Max(0, holder.Posts.WallFeeds.TotalPostsCount - postsToKeep));
+                            holder.Posts.Statuses.TotalPosts.RemoveRange(0, Math.Max(0, holder.Posts.Statuses.TotalPostsCount - postsToKeep));
+                            holder.Posts.Photos.TotalPosts.RemoveRange(0, Math.Max(0, holder.Posts.Photos.TotalPostsCount - postsToKeep));
+                            holder.Posts.Notes.TotalPosts.RemoveRange(0, Math.Max(0, holder.Posts.Notes.TotalPostsCount - postsToKeep));
+                            holder.Posts.NewsFeeds.TotalPosts.RemoveRange(0, Math.Max(0, holder.Posts.NewsFeeds.TotalPostsCount - postsToKeep));
+                            holder.Posts.Likes.TotalPosts.RemoveRange(0, Math.Max(0, holder.Posts.Likes.TotalPostsCount - postsToKeep));
                         }
                     }
 
@@ -347,11 +343,11 @@ namespace FBReader.Core
                 updatepost(stakeHolder, post);
             }
 
-            bool result;
-            string name = DateTime.Now.ToString("-yyyyMMddHHmmss");
+            bool hasErrors;
+            string timeStamp = DateTime.Now.ToString("-yyyyMMddHHmmss");
             string backupFileName =
-               Path.Combine(Environment.CurrentDirectory, "Backups", string.Format("{0}{1}.stk", stakeHolder.ID, name));
-            Utils.SerializeToBinaryFile(stakeHolder.Posts, backupFileName, out result);
+               Path.Combine(Environment.CurrentDirectory, "Backups", string.Format("{0}{1}.stk", stakeHolder.ID, timeStamp));
+            Utils.SerializeToBinaryFile(stakeHolder.Posts, backupFileName, out hasErrors);
         }
     }
 }
