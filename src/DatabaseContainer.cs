@@ -182,20 +182,18 @@ namespace FBReader.Core
                     Dictionary<string, object> firstObj;
                     if (val is JsonArray)
                     {
-                        var tList = val as JsonArray;
-                        var cols = tList.Cast<JsonObject>().Select(t => Utils.BuildObject(key, t)).ToList();
-                        foreach (var firstObj_loopVariable in cols)
+                        var cols = (val as JsonArray).Cast<JsonObject>().Select(t => Utils.BuildObject(key, t)).ToList();
+                        foreach (var entry in cols)
                         {
-                            firstObj = firstObj_loopVariable;
-                            if (firstObj.ContainsKey("name"))
-                                name = firstObj["name"] as string;
+                            if (entry.ContainsKey("name"))
+                                name = entry["name"] as string;
 
-                            if (firstObj.ContainsKey("id"))
-                                id = firstObj["id"] as string;
+                            if (entry.ContainsKey("id"))
+                                id = entry["id"] as string;
 
-                            if (firstObj.ContainsKey("category"))
+                            if (entry.ContainsKey("category"))
                             {
-                                var cat = firstObj.SingleOrDefault(itm => itm.Key.Equals("category"));
+                                var cat = entry.SingleOrDefault(itm => itm.Key.Equals("category"));
                                 category = cat.Key != null
                                                ? cat.Value.ToString()
                                                : string.Empty;
@@ -339,16 +337,16 @@ namespace FBReader.Core
         private void UpdatePost(List<IPost> feeds, IPost newpost, bool deleteOld)
         {
             // get the last instance of this news feed post since there might be several updates to it
-            IPost postsToUpdateWith = feeds.LastOrDefault(itm => itm.ID == newpost.ID);
-            if (postsToUpdateWith != null)
+            IPost storedPost = feeds.LastOrDefault(itm => itm.ID == newpost.ID);
+            if (storedPost != null)
             {
-                newpost.Comments = postsToUpdateWith.Comments;
-                newpost.CommentsReadDate = postsToUpdateWith.CommentsReadDate;
-                newpost.MonitoredDays = postsToUpdateWith.MonitoredDays;
-                newpost.FirstAddedDate = postsToUpdateWith.FirstAddedDate;
-                postsToUpdateWith.SetMonitorStatus(false, 0);
+                newpost.Comments = storedPost.Comments;
+                newpost.CommentsReadDate = storedPost.CommentsReadDate;
+                newpost.MonitoredDays = storedPost.MonitoredDays;
+                newpost.FirstAddedDate = storedPost.FirstAddedDate;
+                storedPost.SetMonitorStatus(false, 0);
                 if (deleteOld)
-                    feeds.Remove(postsToUpdateWith);
+                    feeds.Remove(storedPost);
             }
         }
 
@@ -382,13 +380,13 @@ namespace FBReader.Core
         {
             foreach (var commentPost in comments)
             {
-                var theCommentPost = matchedPost.Comments.LastOrDefault(itm => itm.ID == commentPost.ID);
-                if (theCommentPost != null)
+                var storedComment = matchedPost.Comments.LastOrDefault(itm => itm.ID == commentPost.ID);
+                if (storedComment != null)
                 {
-                    commentPost.MonitoredDays = theCommentPost.MonitoredDays;
-                    commentPost.CommentsReadDate = theCommentPost.CommentsReadDate;
-                    commentPost.FirstAddedDate = theCommentPost.FirstAddedDate;
-                    commentPost.DisplayedInSystemNotification = theCommentPost.DisplayedInSystemNotification;
+                    commentPost.MonitoredDays = storedComment.MonitoredDays;
+                    commentPost.CommentsReadDate = storedComment.CommentsReadDate;
+                    commentPost.FirstAddedDate = storedComment.FirstAddedDate;
+                    commentPost.DisplayedInSystemNotification = storedComment.DisplayedInSystemNotification;
                 }
             }
         }
@@ -429,7 +427,7 @@ namespace FBReader.Core
                 var toHolder = holder; 
                 var relatedHolder = holder; 
                 IPost newpost = null;
-                var isItemsExists = false;
+                var isNewItem = false;
 
                 switch (postType)
                 {
@@ -465,13 +463,13 @@ namespace FBReader.Core
                         if (!relatedHolder.IsUser)
                             comparer = comparerPages;
 
-                        isItemsExists = !relatedHolder.Posts.NewsFeeds.Contains(newpost,comparer);
-                        if (isItemsExists)
+                        isNewItem = !relatedHolder.Posts.NewsFeeds.Contains(newpost,comparer);
+                        if (isNewItem)
                             newitemsExists = true;
 
                     // AbortProcess is checked against the holder passed in, not relatedHolder, so
                     // news feed timing uses the container-wide newest timestamp.
-                    if (addtoList && isItemsExists != false && !AbortProcess(newpost, holder, forceUpdate))
+                    if (addtoList && isNewItem && !AbortProcess(newpost, holder, forceUpdate))
                             relatedHolder.AddPost(newpost, comparer);
                         break;
                     case PostType.WallFeed:
@@ -489,11 +487,11 @@ namespace FBReader.Core
                         if (!holder.IsUser)
                             comparer = comparerPages;
 
-                        isItemsExists = !holder.Posts.WallFeeds.Contains(newpost,comparer);
-                        if (isItemsExists)
+                        isNewItem = !holder.Posts.WallFeeds.Contains(newpost,comparer);
+                        if (isNewItem)
                         newitemsExists = true; 
 
-                    if (addtoList && isItemsExists != false && !AbortProcess(newpost, holder, forceUpdate))
+                    if (addtoList && isNewItem && !AbortProcess(newpost, holder, forceUpdate))
                             relatedHolder.AddPost(newpost, comparer);
                         break;
                     case PostType.Photo:
@@ -505,11 +503,11 @@ namespace FBReader.Core
                         if (!holder.IsUser)
                             comparer = comparerPages;
 
-                        isItemsExists = !holder.Posts.Photos.Contains(newpost,comparer);
-                        if (isItemsExists)
+                        isNewItem = !holder.Posts.Photos.Contains(newpost,comparer);
+                        if (isNewItem)
                         newitemsExists = true;
 
-                    if (addtoList && isItemsExists != false && !AbortProcess(newpost, holder, forceUpdate))
+                    if (addtoList && isNewItem && !AbortProcess(newpost, holder, forceUpdate))
                             holder.AddPost(newpost, comparer);
                         break;
                     case PostType.Like:
@@ -520,11 +518,11 @@ namespace FBReader.Core
                         if (!holder.IsUser)
                             comparer = comparerPages;
 
-                        isItemsExists = !holder.Posts.Likes.Contains(newpost,comparer);
-                        if (isItemsExists)
+                        isNewItem = !holder.Posts.Likes.Contains(newpost,comparer);
+                        if (isNewItem)
                         newitemsExists = true;
 
-                    if (addtoList && isItemsExists != false && !AbortProcess(newpost, holder, forceUpdate))
+                    if (addtoList && isNewItem && !AbortProcess(newpost, holder, forceUpdate))
                             holder.AddPost(newpost, comparer);
                         break;
                     case PostType.Status:
@@ -535,11 +533,11 @@ namespace FBReader.Core
                         if (!holder.IsUser)
                             comparer = comparerPages;
 
-                        isItemsExists = !holder.Posts.Statuses.Contains(newpost,comparer);
-                        if (isItemsExists)
+                        isNewItem = !holder.Posts.Statuses.Contains(newpost,comparer);
+                        if (isNewItem)
                         newitemsExists = true;
 
-                    if (addtoList && isItemsExists != false && !AbortProcess(newpost, holder, forceUpdate))
+                    if (addtoList && isNewItem && !AbortProcess(newpost, holder, forceUpdate))
                             holder.AddPost(newpost, comparer);
                         break;
                     case PostType.Note:
@@ -550,18 +548,18 @@ namespace FBReader.Core
                         if (!holder.IsUser)
                             comparer = comparerPages;
 
-                        isItemsExists = !holder.Posts.Notes.Contains(newpost,comparer);
-                        if (isItemsExists)
+                        isNewItem = !holder.Posts.Notes.Contains(newpost,comparer);
+                        if (isNewItem)
                         newitemsExists = true;
 
-                    if (addtoList && isItemsExists != false && !AbortProcess(newpost, holder, forceUpdate))
+                    if (addtoList && isNewItem && !AbortProcess(newpost, holder, forceUpdate))
                             holder.AddPost(newpost, comparer);
                         break;
                     default:
                         throw new ArgumentOutOfRangeException("postType");
                 }
 
-            if (isItemsExists) 
+            if (isNewItem) 
                 retList.Add(newpost);
             }
             return retList;
@@ -610,8 +608,7 @@ namespace FBReader.Core
                         Friends.Add(updatedFriend);
                     else
                     {
-                        string name = updatedFriend.Name;
-                        foundFriend.UpdateColumnsAndName(updatedFriend.Columns, name);
+                        foundFriend.UpdateColumnsAndName(updatedFriend.Columns, updatedFriend.Name);
                     }
                 }
             }
@@ -649,14 +646,12 @@ namespace FBReader.Core
 
         public List<FacebookStakeholder> GetAllHolders()
         {
-            List<FacebookStakeholder> itm = null;
             StakeholdersLock.EnterReadLock();
             try
             {
                 // ToList copies the list under the read lock, so callers can iterate the snapshot
                 // while other threads add or remove holders.
-                itm = Stakeholders.ToList();
-                return itm;
+                return Stakeholders.ToList();
             }
             finally
             {
@@ -704,10 +699,8 @@ namespace FBReader.Core
 
                 // we need to know if the post belongs to us or a friend
                 // in this case we need to create new post that way when we serialized it afterwards we know which one is which since each one has different serialization file
-                var relatedStakeholder =thePost.Belongsto;
-                var belongsTo= thePost.Belongsto;
                 // build a new post with comments link and the current holder (since its commmented by it)
-                var newpost = new CommentPost(dict, holder, relatedStakeholder, belongsTo, false, null,0);
+                var newpost = new CommentPost(dict, holder, thePost.Belongsto, thePost.Belongsto, false, null,0);
                 retVal.Add(newpost);
             }
 
@@ -964,12 +957,9 @@ namespace FBReader.Core
 
         public int GetRSSFeedsPostCount(bool unreadonly)
         {
-            int total;
-            total =
-                FeedsContainer.GetFeeds().
+            return FeedsContainer.GetFeeds().
                     Where(feed => feed.Disabled == false).
                     Sum(itm => (unreadonly ? itm.UnreadItemsCount : itm.TotalItemsCount));
-            return total;
         }
 
 
@@ -1059,8 +1049,7 @@ namespace FBReader.Core
 
         public int GetNotificationCount(bool unreadonly)
         {
-            int count;
-            count = 0;
+            int count = 0;
             if (Notifications != null)
                 count = Notifications.GetAllItemsFromCache(unreadonly).Count();
 
@@ -1071,8 +1060,7 @@ namespace FBReader.Core
 
         public int GetNotificationCountForSystemNotification(bool unreadonly)
         {
-            int count;
-            count = 0;
+            int count = 0;
             if (Notifications != null)
             {
                 count =
@@ -1119,10 +1107,8 @@ namespace FBReader.Core
             if (count == -1)
                 count = temp.Count;
 
-            var srotedList =
-                temp.OrderByDescending(itm => itm.Date).Take(count).OrderBy(
+            return temp.OrderByDescending(itm => itm.Date).Take(count).OrderBy(
                     itm => itm.FeedName);
-            return srotedList;
 
         }
 
@@ -1138,10 +1124,7 @@ namespace FBReader.Core
             if (count == -1)
                 count = temp.Count;
 
-            var srotedList =
-                temp.OrderByDescending(itm => itm.Date).Take(count).ToList();
-
-            return srotedList;
+            return temp.OrderByDescending(itm => itm.Date).Take(count).ToList();
         }
 
         public IEnumerable<IRSSPost> GetTopNotificationsForSystemNotification(bool unreadonly, int count = -1)
@@ -1156,9 +1139,7 @@ namespace FBReader.Core
             if (count == -1)
                 count = temp.Count;
 
-            var srotedList =
-                temp.Where(itm => itm.DisplayedInSystemNotification == false).OrderByDescending(itm => itm.Date).Take(count).ToList();
-            return srotedList;
+            return temp.Where(itm => itm.DisplayedInSystemNotification == false).OrderByDescending(itm => itm.Date).Take(count).ToList();
         }
 
         /// <summary>
@@ -1169,7 +1150,7 @@ namespace FBReader.Core
         {
             if (MailPosts != null)
             {
-                IOrderedEnumerable<IMailComment> srotedComments =
+                IOrderedEnumerable<IMailComment> sortedComments =
                     unreadonly
                         ? MailPosts.SelectMany(itm => itm.Conversation).Where(itm => itm.Read == false).
                               OrderByDescending(itm => itm.Created)
@@ -1177,10 +1158,9 @@ namespace FBReader.Core
                               OrderByDescending(itm => itm.Created);
 
                 if (count == -1)
-                    count = srotedComments.Count();
+                    count = sortedComments.Count();
 
-                var topPosts = srotedComments.Take(count).ToList();
-                return topPosts;
+                return sortedComments.Take(count).ToList();
             }
             return new List<IMailComment>(0);
         }
@@ -1189,7 +1169,7 @@ namespace FBReader.Core
         {
             if (MailPosts != null)
             {
-                IOrderedEnumerable<IMailComment> srotedComments =
+                IOrderedEnumerable<IMailComment> sortedComments =
                     unreadonly
                         ? MailPosts.SelectMany(itm => itm.Conversation).Where(itm => itm.Read == false && itm.DisplayedInSystemNotification==false).
                               OrderByDescending(itm => itm.Created)
@@ -1197,10 +1177,9 @@ namespace FBReader.Core
                               OrderByDescending(itm => itm.Created);
 
                 if (count == -1)
-                    count = srotedComments.Count();
+                    count = sortedComments.Count();
 
-                var topPosts = srotedComments.Take(count).ToList();
-                return topPosts;
+                return sortedComments.Take(count).ToList();
             }
             return new List<IMailComment>(0);
         }
@@ -1326,9 +1305,8 @@ namespace FBReader.Core
 
         public void SetNotificationLink(string url, bool isPrivate)
         {
-            Encoding utf = Encoding.UTF8;
             if (Notifications == null)
-                Notifications = new RSSFeed(url, isPrivate, false, utf, "My Facebook Notifications", 0);
+                Notifications = new RSSFeed(url, isPrivate, false, Encoding.UTF8, "My Facebook Notifications", 0);
             else
             {
                 Notifications.RSSUrl = url;
@@ -1364,11 +1342,10 @@ namespace FBReader.Core
 
         public void AddNewPageNotificationLink(string pagename, string url, bool isPrivate)
         {
-            Encoding utf = Encoding.UTF8;
             if (PagesNotifications == null)
                 PagesNotifications = new List<IRSSFeed>(1);
 
-            PagesNotifications.Add(new RSSFeed(url, isPrivate, true, utf, pagename, 0));
+            PagesNotifications.Add(new RSSFeed(url, isPrivate, true, Encoding.UTF8, pagename, 0));
         }
 
         public void DeletePageNotificationLink(IRSSFeed feed)
@@ -1512,20 +1489,17 @@ namespace FBReader.Core
 
         public void ResetStakeholders()
         {
-            var ls = GetAllHolders();
-            foreach (var item in ls)
+            foreach (var holder in GetAllHolders())
             {
-                item.ResetLists();
+                holder.ResetLists();
             }
         }
 
         public IEnumerable<IPost> GetAllMonitoringPosts()
         {
-            var ls = GetAllHolders();
             // Deferred query over a snapshot of holders. The posts themselves are read when the
             // caller enumerates.
-            var res = ls.SelectMany(holder => holder.Posts.AllPosts.Where(post => post.IsStillMonitored));
-            return res;
+            return GetAllHolders().SelectMany(holder => holder.Posts.AllPosts.Where(post => post.IsStillMonitored));
         }
         #endregion
 
@@ -1549,10 +1523,10 @@ namespace FBReader.Core
 
             var comparer = new PostIDContentComparer();
 
-            var ls = GetAllHolders();
+            var holders = GetAllHolders();
 
             // We try to find this out as often as we can to avoid this check at start of the application
-            foreach (var holder in ls)
+            foreach (var holder in holders)
             {
                 // These flags are stored with the container so they can be read at start without
                 // loading every holder's post file.
@@ -1565,8 +1539,8 @@ namespace FBReader.Core
             {
                 // Only holders changed since their last successful save are written, which keeps
                 // exit saves proportional to the work done in the session.
-                var modholders = ls.Where(holder => holder.IsChanged || holder.Posts.PostsChanged);
-                foreach (FacebookStakeholder holder in modholders)
+                var changedHolders = holders.Where(holder => holder.IsChanged || holder.Posts.PostsChanged);
+                foreach (FacebookStakeholder holder in changedHolders)
                 {
                     string holderPath = Path.Combine(Environment.CurrentDirectory, @"primary", holder.ID + ".stk");
 
@@ -1589,7 +1563,6 @@ namespace FBReader.Core
         public static void SaveHolderPosts(FacebookStakeholder holder, string fromfilename, string tofilename,
                                             out bool hasErrors, PostIDContentComparer comparer, Action<string> callback)
         {
-                var postsInMemory = holder.Posts;
                 if (!holder.IsLoaded)
                 {
                     try
@@ -1602,14 +1575,14 @@ namespace FBReader.Core
                             // the same post.
                             if (postsOnDisk.AllPosts.Contains(currentPost, comparer))
                             {
-                                var postInMemory =
+                                var postOnDisk =
                                     postsOnDisk.AllPosts.FirstOrDefault(itm => comparer.Equals(itm, currentPost));
-                                if (postInMemory != null)
+                                if (postOnDisk != null)
                                 {
                                     // The disk post is updated in place: it keeps its identity and
                                     // takes the newer comment list, read date, read flag and
                                     // monitor state from the in-memory post.
-                                    UpdateSinglePost(postInMemory, currentPost);
+                                    UpdateSinglePost(postOnDisk, currentPost);
                                 }
 
                             }
