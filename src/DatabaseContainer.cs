@@ -970,32 +970,32 @@ namespace FBReader.Core
                 case PostType.NewsFeed:
                 case PostType.WallFeed:
                     return holdersTosearching.Where(s => s.Disabled == isDisabledMode).
-                        SelectMany(s => s.Posts.NewsAndWallFeeds, (s, p) => p).Count(
+                        SelectMany(s => s.Posts.NewsAndWallFeeds).Count(
                             itm => (itm.Read == false || itm.Read != unreadonly) &&
                                    (itm.IsHidden == false));
                 case PostType.Photo:
                     return holdersTosearching.Where(s => s.Disabled == isDisabledMode).
-                        SelectMany(s => s.Posts.Photos.TotalPosts, (s, p) => p).Count(
+                        SelectMany(s => s.Posts.Photos.TotalPosts).Count(
                             itm => (itm.Read == false || itm.Read != unreadonly) &&
                                    (itm.IsHidden == false));
                 case PostType.Like:
                     return holdersTosearching.Where(s => s.Disabled == isDisabledMode).
-                        SelectMany(s => s.Posts.Likes.TotalPosts, (s, p) => p).Count(
+                        SelectMany(s => s.Posts.Likes.TotalPosts).Count(
                             itm => (itm.Read == false || itm.Read != unreadonly) &&
                                    (itm.IsHidden == false));
                 case PostType.Status:
                     return holdersTosearching.Where(s => s.Disabled == isDisabledMode).
-                        SelectMany(s => s.Posts.Statuses.TotalPosts, (s, p) => p).Count(
+                        SelectMany(s => s.Posts.Statuses.TotalPosts).Count(
                             itm => (itm.Read == false || itm.Read != unreadonly) &&
                                    (itm.IsHidden == false));
                 case PostType.Note:
                     return holdersTosearching.Where(s => s.Disabled == isDisabledMode).
-                        SelectMany(s => s.Posts.Notes.TotalPosts, (s, p) => p).Count(
+                        SelectMany(s => s.Posts.Notes.TotalPosts).Count(
                             itm => (itm.Read == false || itm.Read != unreadonly) &&
                                    (itm.IsHidden == false));
                 case PostType.All:
                     return holdersTosearching.Where(s => s.Disabled == isDisabledMode).
-                        SelectMany(s => s.Posts.AllPosts, (s, p) => p).Count(
+                        SelectMany(s => s.Posts.AllPosts).Count(
                             itm => (itm.Read == false || itm.Read != unreadonly) &&
                                    (itm.IsHidden == false));
                 default:
@@ -1014,32 +1014,32 @@ namespace FBReader.Core
                 case PostType.NewsFeed:
                 case PostType.WallFeed:
                     return holdersTosearching.Where(s => s.Disabled == isDisabledMode).
-                        SelectMany(s => s.Posts.NewsAndWallFeeds, (s, p) => p).Count(
+                        SelectMany(s => s.Posts.NewsAndWallFeeds).Count(
                             itm => itm.Read == false && (itm.Read == false || itm.Read != unreadonly) &&
                                    (itm.IsHidden == false) && !filterText.Any(itm.Contains) && (itm.DisplayedInSystemNotification==false));
                 case PostType.Photo:
                     return holdersTosearching.Where(s => s.Disabled == isDisabledMode).
-                        SelectMany(s => s.Posts.Photos.TotalPosts, (s, p) => p).Count(
+                        SelectMany(s => s.Posts.Photos.TotalPosts).Count(
                             itm => itm.Read == false && (itm.Read == false || itm.Read != unreadonly) &&
                                    (itm.IsHidden == false) && !filterText.Any(itm.Contains) && (itm.DisplayedInSystemNotification==false));
                 case PostType.Like:
                     return holdersTosearching.Where(s => s.Disabled == isDisabledMode).
-                        SelectMany(s => s.Posts.Likes.TotalPosts, (s, p) => p).Count(
+                        SelectMany(s => s.Posts.Likes.TotalPosts).Count(
                             itm => itm.Read == false && (itm.Read == false || itm.Read != unreadonly) &&
                                    (itm.IsHidden == false) && !filterText.Any(itm.Contains) && (itm.DisplayedInSystemNotification==false));
                 case PostType.Status:
                     return holdersTosearching.Where(s => s.Disabled == isDisabledMode).
-                        SelectMany(s => s.Posts.Statuses.TotalPosts, (s, p) => p).Count(
+                        SelectMany(s => s.Posts.Statuses.TotalPosts).Count(
                             itm => itm.Read == false && (itm.Read == false || itm.Read != unreadonly) &&
                                    (itm.IsHidden == false) && !filterText.Any(itm.Contains) && (itm.DisplayedInSystemNotification==false));
                 case PostType.Note:
                     return holdersTosearching.Where(s => s.Disabled == isDisabledMode).
-                        SelectMany(s => s.Posts.Notes.TotalPosts, (s, p) => p).Count(
+                        SelectMany(s => s.Posts.Notes.TotalPosts).Count(
                             itm => itm.Read == false && (itm.Read == false || itm.Read != unreadonly) &&
                                    (itm.IsHidden == false) && !filterText.Any(itm.Contains) && (itm.DisplayedInSystemNotification==false));
                 case PostType.All:
                     return holdersTosearching.Where(s => s.Disabled == isDisabledMode).
-                        SelectMany(s => s.Posts.AllPosts, (s, p) => p).Count(
+                        SelectMany(s => s.Posts.AllPosts).Count(
                             itm => itm.Read == false && (itm.Read == false || itm.Read != unreadonly) &&
                                    (itm.IsHidden == false) && !filterText.Any(itm.Contains) && (itm.DisplayedInSystemNotification==false));
                 default:

@@ -29,11 +29,9 @@ namespace FBReader.Core
                 // string matching in SearchInPosts.
                 if (fbContainer == null)
                     throw new ArgumentNullException("fbContainer");
-                var fbStakeHoldersFromCache = fbContainer.GetAllHolders();
                 // PostType.All means posts of every type from every holder are searched, with no
                 // filter on post type.
-                var containedPosts = SearchInStakeholders(fbStakeHoldersFromCache, text, PostType.All);
-                return containedPosts;
+                return SearchInStakeholders(fbContainer.GetAllHolders(), text, PostType.All);
             }
 
             /// <summary>
@@ -50,22 +48,19 @@ namespace FBReader.Core
                 // NewsFeed and WallFeed are handled together, so asking for either one returns
                 // posts of both types, taken from NewsAndWallFeeds rather than AllPosts.
                 if (type == PostType.NewsFeed || type == PostType.WallFeed)
-                    filtered = holders.SelectMany(holder => holder.Posts.NewsAndWallFeeds, (holder, post) => new { holder, post })
-                                      .Where(e => e.post.PostType == PostType.NewsFeed || e.post.PostType == PostType.WallFeed)
-                                      .Select(e => e.post)
+                    filtered = holders.SelectMany(holder => holder.Posts.NewsAndWallFeeds)
+                                      .Where(post => post.PostType == PostType.NewsFeed || post.PostType == PostType.WallFeed)
                                       .ToList();
                 else if (type == PostType.All)
-                    filtered = holders.SelectMany(holder => holder.Posts.AllPosts, (holder, post) => post).ToList();
+                    filtered = holders.SelectMany(holder => holder.Posts.AllPosts).ToList();
                 else
-                    filtered = holders.SelectMany(holder => holder.Posts.AllPosts, (holder, post) => new { holder, post })
-                                      .Where(e => e.post.PostType == type)
-                                      .Select(e => e.post)
+                    filtered = holders.SelectMany(holder => holder.Posts.AllPosts)
+                                      .Where(post => post.PostType == type)
                                       .ToList();
 
                 // The filtered list is built eagerly with ToList, so the holders are read once
                 // here, while the text match below stays deferred until the result is enumerated.
-                var containedPosts = SearchInPosts(filtered, text);
-                return containedPosts;
+                return SearchInPosts(filtered, text);
             }
 
             /// <summary>
@@ -154,10 +149,9 @@ namespace FBReader.Core
             {
                 // A null container gives an empty list rather than an exception, unlike the
                 // notification and post searches.
-                IEnumerable<IRSSPost> filtered = new List<IRSSPost>();
                 if (feedsContainer != null)
-                    filtered = SearchInFeeds(feedsContainer.GetFeeds(), text);
-                return filtered;
+                    return SearchInFeeds(feedsContainer.GetFeeds(), text);
+                return new List<IRSSPost>();
             }
 
             /// <summary>
@@ -169,9 +163,7 @@ namespace FBReader.Core
             public static IEnumerable<IRSSPost> SearchInFeeds(IEnumerable<IRSSFeed> feeds, string text)
             {
                 // Items are read from each feed's cache, and both flags are passed as false.
-                var filtered = feeds.SelectMany(feed => feed.GetAllItemsFromCache(false, false), (feed, post) => post);
-                var containedPosts = SearchInPosts(filtered, text);
-                return containedPosts;
+                return SearchInPosts(feeds.SelectMany(feed => feed.GetAllItemsFromCache(false, false)), text);
             }
 
             /// <summary>
@@ -184,10 +176,9 @@ namespace FBReader.Core
             {
                 // The plain text body is tested only when it is non-empty, but the title is always
                 // tested. That means a post with no body can still match on its title.
-                var containedPosts = posts.Where(post => (!string.IsNullOrEmpty(post.PlainTextPostContent) && post.PlainTextPostContent.Contains(text, StringComparison.CurrentCultureIgnoreCase)) ||
+                return posts.Where(post => (!string.IsNullOrEmpty(post.PlainTextPostContent) && post.PlainTextPostContent.Contains(text, StringComparison.CurrentCultureIgnoreCase)) ||
                                                   post.Title.Contains(text, StringComparison.CurrentCultureIgnoreCase)
                                                   );
-                return containedPosts;
             }
         }
 
