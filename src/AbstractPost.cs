@@ -8,15 +8,8 @@ using System.Text.RegularExpressions;
 
 namespace FBReader.Core
 {
-    using System.Text;
-    using System.Text.RegularExpressions;
-
     using FBReader.Core.Interfaces;
     using FBReader.Util;
-
-    #region
-
-    #endregion
 
     ///<summary>
     ///    Class for items found in the stream.
@@ -157,9 +150,9 @@ namespace FBReader.Core
                 {
                     // The offset is added to the parsed value, e.g. 10:00 with a +02:00 zone
                     // becomes 12:00.
-                    var utcOfset = CoreShared.ApplicationSettings.LocalTimeZone.GetUtcOffset(dt);
+                    var utcOffset = CoreShared.ApplicationSettings.LocalTimeZone.GetUtcOffset(dt);
 
-                    return dt.Add(utcOfset);
+                    return dt.Add(utcOffset);
                 }
 
                 return dt;
@@ -182,9 +175,9 @@ namespace FBReader.Core
                 if (CoreShared.ApplicationSettings != null && CoreShared.ApplicationSettings.EnableLocalization
                     && CoreShared.ApplicationSettings.LocalTimeZone != null)
                 {
-                    var utcOfset = CoreShared.ApplicationSettings.LocalTimeZone.GetUtcOffset(dt);
+                    var utcOffset = CoreShared.ApplicationSettings.LocalTimeZone.GetUtcOffset(dt);
 
-                    return dt.Add(utcOfset);
+                    return dt.Add(utcOffset);
                 }
 
                 return dt;
@@ -312,15 +305,15 @@ namespace FBReader.Core
                 // throws here before anything is assigned.
                 foreach (CommentPost commentPost in value)
                 {
-                    CommentPost commentmonitorpost =
+                    CommentPost storedComment =
                         this.Comments.LastOrDefault(itm => itm.ID == commentPost.ID);
-                    if (commentmonitorpost != null)
+                    if (storedComment != null)
                     {
                         //First enter are always new and therefore need this values set.
-                        commentPost.MonitoredDays = commentmonitorpost.MonitoredDays;
-                        commentPost.CommentsReadDate = commentmonitorpost.CommentsReadDate;
-                        commentPost.FirstAddedDate = commentmonitorpost.FirstAddedDate;
-                        commentPost.Read = commentmonitorpost.Read;
+                        commentPost.MonitoredDays = storedComment.MonitoredDays;
+                        commentPost.CommentsReadDate = storedComment.CommentsReadDate;
+                        commentPost.FirstAddedDate = storedComment.FirstAddedDate;
+                        commentPost.Read = storedComment.Read;
                     }
                 }
 
@@ -452,8 +445,8 @@ namespace FBReader.Core
                 if (CoreShared.ApplicationSettings != null && CoreShared.ApplicationSettings.EnableLocalization
                     && CoreShared.ApplicationSettings.LocalTimeZone != null)
                 {
-                    var utcOfset = CoreShared.ApplicationSettings.LocalTimeZone.GetUtcOffset(dt);
-                    return dt.Add(utcOfset);
+                    var utcOffset = CoreShared.ApplicationSettings.LocalTimeZone.GetUtcOffset(dt);
+                    return dt.Add(utcOffset);
                 }
 
                 return dt;
@@ -473,11 +466,11 @@ namespace FBReader.Core
             {
                  // An ID of the form "owner_story" gives a permalink with the parts swapped into
                  // story_fbid and id; any other shape falls back to the post's own "link" field.
-                 var ret = this.ID.Split('_');
+                 var idParts = this.ID.Split('_');
 
-                if (ret.Count()==2)
+                if (idParts.Count()==2)
                 {
-                    return String.Format("http://www.facebook.com/permalink.php?story_fbid={0}&id={1}", ret[1], ret[0]);
+                    return String.Format("http://www.facebook.com/permalink.php?story_fbid={0}&id={1}", idParts[1], idParts[0]);
                 }
 
                 if (this.Columns.ContainsKey("link"))
@@ -548,28 +541,23 @@ namespace FBReader.Core
                 this.ID = postDicItems["id"] as string;
             }
 
-            foreach (KeyValuePair<string, object> variableDictionary in postDicItems)
+            foreach (KeyValuePair<string, object> column in postDicItems)
             {
-                object t = variableDictionary.Value;
-
                 //Trying to find out the datatype.
-                object val = t;
+                object val = column.Value;
                 // Nested JSON arrays become lists of dictionaries and nested objects become
                 // dictionaries, so later code can cast story_tags and similar fields without the
                 // SDK types.
-                if (t is JsonArray)
+                if (val is JsonArray)
                 {
-                    JsonArray tempmain = t as JsonArray;
-                    List<Dictionary<string, object>> tres = tempmain.Cast<object>().Select(tm => Utils.BuildObject(variableDictionary.Key, tm)).ToList();
-                    val = tres;
+                    val = (val as JsonArray).Cast<object>().Select(element => Utils.BuildObject(column.Key, element)).ToList();
                 }
-                else if (t is JsonObject)
+                else if (val is JsonObject)
                 {
-                    Dictionary<string, object> tres = Utils.BuildObject(variableDictionary.Key, t as JsonObject);
-                    val = tres;
+                    val = Utils.BuildObject(column.Key, val as JsonObject);
                 }
 
-                this.Columns.Add(variableDictionary.Key, val);
+                this.Columns.Add(column.Key, val);
             }
 
             this.FromStakeholderID = fromholder.FBID;
@@ -578,7 +566,6 @@ namespace FBReader.Core
             this.ToStakeholderID = toholder.FBID;
             this.toStakeHolderName = toholder.Name;
             this.ToStakeHolderLink = toholder.FBLink;
-            this.FromStakeHolderLink = fromholder.FBLink;
             this.Belongsto = belongsto;
             this.PostType = type;
             this.MonitoredDays = monitoredDays;
@@ -655,13 +642,13 @@ namespace FBReader.Core
             }
         }
 
-        private string GetPostLInk()
+        private string GetPostLink()
         {
             string url = string.Empty;
-            string[] ret = this.ID.Split('_');
-            if (ret.Count() == 2)
+            string[] idParts = this.ID.Split('_');
+            if (idParts.Count() == 2)
             {
-                url = String.Format("http://www.facebook.com/permalink.php?story_fbid={0}&id={1}", ret[1], ret[0]);
+                url = String.Format("http://www.facebook.com/permalink.php?story_fbid={0}&id={1}", idParts[1], idParts[0]);
             }
 
             return url;
@@ -681,13 +668,13 @@ namespace FBReader.Core
         {
             StringBuilder textcontent = new StringBuilder();
 
-            string[] ret = this.ID.Split('_');
+            string[] idParts = this.ID.Split('_');
 
-            if (ret.Count()==2)
+            if (idParts.Count()==2)
             {
                 // Without an ID of the form "owner_story" no header is produced and an empty
                 // string is returned.
-                var link = String.Format("http://www.facebook.com/permalink.php?story_fbid={0}&id={1}", ret[1], ret[0]);
+                var link = String.Format("http://www.facebook.com/permalink.php?story_fbid={0}&id={1}", idParts[1], idParts[0]);
 
                 string pubLink = string.Empty;
 
@@ -1004,8 +991,8 @@ namespace FBReader.Core
         {
             var builder = new StringBuilder();
 
-            string c = this.Created;
-            string u = this.Updated;
+            string created = this.Created;
+            string updated = this.Updated;
 
             string localTimeStr = string.Empty;
 
@@ -1013,8 +1000,8 @@ namespace FBReader.Core
             if (CoreShared.ApplicationSettings.EnableLocalization
                 && CoreShared.ApplicationSettings.LocalTimeZone != null)
             {
-                c = this.CreatedDateLocalized.ToString();
-                u = this.UpdatedDateLocalized.ToString();
+                created = this.CreatedDateLocalized.ToString();
+                updated = this.UpdatedDateLocalized.ToString();
                 localTimeStr = " (local Time)";
             }
 
@@ -1022,12 +1009,12 @@ namespace FBReader.Core
             {   
                 // The line is added only when the field exists; with localization on, the
                 // localized values replace the raw strings.
-                builder.Append(string.Format("Created at: {0}{1}. ", c, localTimeStr));
+                builder.Append(string.Format("Created at: {0}{1}. ", created, localTimeStr));
             }
 
             if (this.Columns.ContainsKey("updated_time"))
             {
-                builder.Append(string.Format("Updated at: {0}{1}.", u, localTimeStr));
+                builder.Append(string.Format("Updated at: {0}{1}.", updated, localTimeStr));
             }
 
             return builder.ToString();
@@ -1110,9 +1097,7 @@ namespace FBReader.Core
                 }
             }
 
-            var res = htmlcont.ToString();
-
-            return res;
+            return htmlcont.ToString();
         }
 
         public bool IsCommentContains(string text)
