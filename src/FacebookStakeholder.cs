@@ -351,18 +351,18 @@ namespace FBReader.Core
     /// </summary>
     private DateTime GetRefreshTime()
     {
-      var retime = this.LastWallFeedsUpdate;
+      var latest = this.LastWallFeedsUpdate;
 
-      if (this.LastPhotosUpdate > retime)
-        retime = this.LastPhotosUpdate;
-      if (this.LastStatusesUpdate > retime)
-        retime = this.LastStatusesUpdate;
-      if (this.LastLikesUpdate > retime)
-        retime = this.LastLikesUpdate;
-      if (this.LastNotesUpdate > retime)
-        retime = this.LastNotesUpdate;
+      if (this.LastPhotosUpdate > latest)
+        latest = this.LastPhotosUpdate;
+      if (this.LastStatusesUpdate > latest)
+        latest = this.LastStatusesUpdate;
+      if (this.LastLikesUpdate > latest)
+        latest = this.LastLikesUpdate;
+      if (this.LastNotesUpdate > latest)
+        latest = this.LastNotesUpdate;
 
-      return retime;
+      return latest;
     }
 
     /// <summary>
@@ -373,8 +373,8 @@ namespace FBReader.Core
       if (!this.LimitRefreshTime)
         return true;
 
-      var time = DateTime.Now - this.LastRefreshTime;
-      return time.TotalMinutes >= this.LimitRefreshTimeMinutes;
+      var elapsed = DateTime.Now - this.LastRefreshTime;
+      return elapsed.TotalMinutes >= this.LimitRefreshTimeMinutes;
     }
 
     /// <summary>
@@ -388,8 +388,8 @@ namespace FBReader.Core
       if (!this.LimitRefreshTime)
         return true;
 
-      var time = DateTime.Now - this.LastPhotosUpdate;
-      return time.TotalMinutes >= this.LimitRefreshTimeMinutes;
+      var elapsed = DateTime.Now - this.LastPhotosUpdate;
+      return elapsed.TotalMinutes >= this.LimitRefreshTimeMinutes;
     }
 
     private bool IsLikesRefreshLimitPassed()
@@ -400,8 +400,8 @@ namespace FBReader.Core
       if (!this.LimitRefreshTime)
         return true;
 
-      var time = DateTime.Now - this.LastLikesUpdate;
-      return time.TotalMinutes >= this.LimitRefreshTimeMinutes;
+      var elapsed = DateTime.Now - this.LastLikesUpdate;
+      return elapsed.TotalMinutes >= this.LimitRefreshTimeMinutes;
     }
 
     private bool IsStatusesRefreshLimitPassed()
@@ -412,8 +412,8 @@ namespace FBReader.Core
       if (!this.LimitRefreshTime)
         return true;
 
-      var time = DateTime.Now - this.LastStatusesUpdate;
-      return time.TotalMinutes >= this.LimitRefreshTimeMinutes;
+      var elapsed = DateTime.Now - this.LastStatusesUpdate;
+      return elapsed.TotalMinutes >= this.LimitRefreshTimeMinutes;
     }
 
     private bool IsWallFeedRefreshLimitPassed()
@@ -424,8 +424,8 @@ namespace FBReader.Core
       if (!this.LimitRefreshTime)
         return true;
 
-      var time = DateTime.Now - this.LastWallFeedsUpdate;
-      return time.TotalMinutes >= this.LimitRefreshTimeMinutes;
+      var elapsed = DateTime.Now - this.LastWallFeedsUpdate;
+      return elapsed.TotalMinutes >= this.LimitRefreshTimeMinutes;
     }
 
     private bool IsNotesRefreshLimitPassed()
@@ -436,8 +436,8 @@ namespace FBReader.Core
       if (!this.LimitRefreshTime)
         return true;
 
-      var time = DateTime.Now - this.LastNotesUpdate;
-      return time.TotalMinutes >= this.LimitRefreshTimeMinutes;
+      var elapsed = DateTime.Now - this.LastNotesUpdate;
+      return elapsed.TotalMinutes >= this.LimitRefreshTimeMinutes;
     }
 
     /// <summary>
@@ -446,39 +446,37 @@ namespace FBReader.Core
     /// </summary>
     public void UpdateStakeholderData(bool dontreadsmallpicture, bool suppressedError = false)
     {
-      var fc = MultiPurposeSingleton<FacebookClient>.UniqueInstance;
+      var fbClient = MultiPurposeSingleton<FacebookClient>.UniqueInstance;
 
       try
       {
-        var response = fc.Get(this.ID ?? "");
-        var rc = response as JsonObject;
+        var profile = fbClient.Get(this.ID ?? "") as JsonObject;
 
         // A response that is not a JSON object leaves Columns untouched and also skips the name
         // and picture updates below.
-        if (rc == null) return;
+        if (profile == null) return;
 
         var cols = new Dictionary<string, dynamic>();
-        for (int i = 0; i < rc.Keys.Count; i++)
+        for (int i = 0; i < profile.Keys.Count; i++)
         {
-          var o = rc.Values.ElementAt(i);
+          var value = profile.Values.ElementAt(i);
 
-          dynamic jsonObject;
+          dynamic column;
 
-          var key = rc.Keys.ElementAt(i);
+          var key = profile.Keys.ElementAt(i);
           // Nested arrays and objects are turned into built objects per key; scalar values are
           // stored as returned.
-          if (o is JsonArray)
+          if (value is JsonArray)
           {
-            var jsonArray = (o as JsonArray);
-            jsonObject = jsonArray.Select(t => Utils.BuildObject(key, t)).ToList();
+            column = (value as JsonArray).Select(t => Utils.BuildObject(key, t)).ToList();
           }
-          else if ((o is JsonObject))
+          else if (value is JsonObject)
           {
-            jsonObject = Utils.BuildObject(key, (o as JsonObject));
+            column = Utils.BuildObject(key, value as JsonObject);
           }
-          else jsonObject = o;
+          else column = value;
 
-          cols.Add(rc.Keys.ElementAt(i), jsonObject);
+          cols.Add(key, column);
         }
         // Guarantees a link entry so FBLink and callers always find one after a successful fetch.
         if (!cols.ContainsKey("link"))
@@ -513,15 +511,13 @@ namespace FBReader.Core
       if (!asAsyc)
       {
         // Uses FBID from Columns, not ID, so it needs a fetched profile first.
-        var temp = Utils.DownloadImage(string.Format("http://graph.facebook.com/{0}/picture", FBID), Utils.ImageSize.Small);
-        SmallPicture = temp;
+        SmallPicture = Utils.DownloadImage(string.Format("http://graph.facebook.com/{0}/picture", FBID), Utils.ImageSize.Small);
       }
       else
       {
-        var task = Task.Factory.StartNew(() =>
+        Task.Factory.StartNew(() =>
                                     {
-                                      Image image = (Utils.DownloadImage(string.Format("http://graph.facebook.com/{0}/picture", FBID), Utils.ImageSize.Small));
-                                      SmallPicture = image;
+                                      SmallPicture = Utils.DownloadImage(string.Format("http://graph.facebook.com/{0}/picture", FBID), Utils.ImageSize.Small);
                                     });
       }
 
