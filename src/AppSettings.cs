@@ -390,8 +390,7 @@ namespace FBReader.Core
 						// types. Values come only from the file, and any field the file lacks
 						// keeps its type default (false, 0, null) rather than the constructor
 						// default.
-						var tempReader = (AppSettings)serializer.ReadObject(file);
-						CoreShared.ApplicationSettings = tempReader;
+						CoreShared.ApplicationSettings = (AppSettings)serializer.ReadObject(file);
 						return CoreShared.ApplicationSettings;
 					}
 				}

@@ -89,9 +89,6 @@ namespace FBReader.Core.Insights
         /// <param name="altCommand">Alternative command</param>
         public void ReadInsightsAsyc(PageInsights page, string altCommand = null)
         {
-            PostIDComparer tempComparer = new PostIDComparer();
-
-            
             // Unless altCommand is given, a PageID of 123 gives the command "123/insights/".
             string command = string.IsNullOrEmpty(altCommand) ? 
                                     string.Format("{0}/insights/",
@@ -115,7 +112,7 @@ namespace FBReader.Core.Insights
 
             // Runs on a thread-pool thread, so OnsuccessfulRefresh and OnRefreshFailure handlers
             // run there too, not on the UI thread.
-            Task Startit = Task.Factory.StartNew(() =>
+            Task.Factory.StartNew(() =>
             {
                 FacebookClient fbClient
                     = MultiPurposeSingleton<FacebookClient>.UniqueInstance;

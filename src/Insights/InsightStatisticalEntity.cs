@@ -57,7 +57,7 @@ namespace FBReader.Core.Insights
             {
                 if (dataItem.ContainsKey("value") && dataItem.ContainsKey("end_time"))
                 {
-                    object tempResult = null;
+                    object entryValue = null;
 
                     string date = dataItem["end_time"].ToString();
 
@@ -73,21 +73,20 @@ namespace FBReader.Core.Insights
                     {
                         // Only top-level keys are copied into a new Dictionary, so nested values
                         // are still shared with the JSON object.
-                        var tempJ = dataItem["value"] as JsonObject;
-                        Dictionary<string, object> temp = new Dictionary<string, object>(tempJ.Count);
-                        foreach (string key in tempJ.Keys)
+                        var valueObject = dataItem["value"] as JsonObject;
+                        Dictionary<string, object> values = new Dictionary<string, object>(valueObject.Count);
+                        foreach (string key in valueObject.Keys)
                         {
-                            temp.Add(key, tempJ[key]);
+                            values.Add(key, valueObject[key]);
                         }
-                        tempResult = temp;
+                        entryValue = values;
                     }
                     else
                     {
                         // Scalar values are stored exactly as the JSON parser returned them.
-                        tempResult = dataItem["value"];
+                        entryValue = dataItem["value"];
                     }
-                    KeyValuePair<string, object> theValue = new KeyValuePair<string, object>(date, tempResult);
-                    this.Data.Add(theValue);
+                    this.Data.Add(new KeyValuePair<string, object>(date, entryValue));
                 }
                 else
                     throw new ApplicationException();
@@ -131,15 +130,14 @@ namespace FBReader.Core.Insights
                 
                 if (item.ContainsKey("value") && item.ContainsKey("end_time"))
                 {
-                    long nd;
                     string date = item["end_time"].ToString();
 
 
-                        nd = long.Parse(item["value"].ToString());
+                        long value = long.Parse(item["value"].ToString());
                         var existingData = Data.SingleOrDefault(i => i.Key.Equals(date));
                         if (existingData.Key == null)
                         {
-                            this.Data.Add(new KeyValuePair<string, object>(date, nd));
+                            this.Data.Add(new KeyValuePair<string, object>(date, value));
                         }
                     
                     

@@ -44,20 +44,19 @@ namespace FBReader.Core.Insights
                     name = string.Format("{0}({1})",valueObj["name"],valueObj["period"]);
                 
                 // A missing "values" key throws, and a value that is not an array gives null.
-                JsonArray toLog = valueObj["values"] as JsonArray;
+                JsonArray values = valueObj["values"] as JsonArray;
 
                 // Entries are matched by id, so repeated calls update the existing entries instead
                 // of duplicating them. SingleOrDefault throws if two entries share the id, and
                 // every item without an id shares the empty one.
-                InsightStatisticalEntity tr = Data.SingleOrDefault( i=>i.Id == id);
-                if (tr == null)
+                InsightStatisticalEntity existing = Data.SingleOrDefault( i=>i.Id == id);
+                if (existing == null)
                 {
-                    InsightStatisticalEntity newModel = new InsightStatisticalEntity( id, name, toLog);
-                    Data.Add(newModel);
+                    Data.Add(new InsightStatisticalEntity( id, name, values));
                 }
                 else
                 {
-                    tr.UpdateData(toLog);
+                    existing.UpdateData(values);
                 }
             }
             OnFinishedProcessing(this, new LogArgs("Finished processing at " + DateTime.Now));

@@ -56,8 +56,8 @@ namespace FBReader.Core.Insights {
     /// <param name="pagesFileName">the name of the file for the page data</param>
     public void SerializeToBinaryFile(string pagesFileName) {
       // The success flag is discarded, so a failed write is not reported to the caller here.
-      bool result;
-      Utils.SerializeToBinaryFile(this, pagesFileName, out result, false);
+      bool hasErrors;
+      Utils.SerializeToBinaryFile(this, pagesFileName, out hasErrors, false);
     }
 
     /// <summary>
@@ -65,8 +65,7 @@ namespace FBReader.Core.Insights {
     /// </summary>
     /// <param name="pagesFileName">full path with filename for the pagecontainer</param>
     public static PagesContainer DeSerializeBinaryFile(string pagesFileName) {
-      var pages = Utils.DeSerializeBinaryFile<PagesContainer>(pagesFileName, false);
-      return pages;
+      return Utils.DeSerializeBinaryFile<PagesContainer>(pagesFileName, false);
     }
 
     #endregion
