@@ -71,27 +71,25 @@ namespace FBReader.Core
             string holder = AbstractPost.HolderWithLink(this.FromStakeHolderName, this.FromStakeHolderLink);
 
             // Without created_time an empty string is passed to Utils.ParseDate.
-            string cleantimeCreated = this.Columns.ContainsKey("created_time") ? this.Columns["created_time"].ToString() : string.Empty;
+            string createdTime = this.Columns.ContainsKey("created_time") ? this.Columns["created_time"].ToString() : string.Empty;
 
-            DateTime postCreateTime = Utils.ParseDate(cleantimeCreated);
+            DateTime postCreateTime = Utils.ParseDate(createdTime);
             // The offset is taken at the post's own time, so the daylight-saving rule in force
             // then applies. For example, +02:00 turns 10:00 into 12:00. Without localization, or
             // with no zone set, the parsed time is shown unchanged.
             if (CoreShared.ApplicationSettings != null && CoreShared.ApplicationSettings.EnableLocalization && CoreShared.ApplicationSettings.LocalTimeZone != null)
             {
-                TimeSpan delta = CoreShared.ApplicationSettings.LocalTimeZone.GetUtcOffset(postCreateTime);
-                postCreateTime = postCreateTime.Add(delta);
+                TimeSpan utcOffset = CoreShared.ApplicationSettings.LocalTimeZone.GetUtcOffset(postCreateTime);
+                postCreateTime = postCreateTime.Add(utcOffset);
             }
 
             // Only Title is HTML-encoded; holder is inserted as it comes. {0} sets the alignment
             // of both cells.
-            Object[] args = new Object[] { TextAlignment, holder, WebUtility.HtmlEncode(Title), Likes, postCreateTime.ToString() };
-            string theValue = string.Format("<TABLE border=0 bgcolor=#edeff4 color=#ffffff width=100%>" +
+            return string.Format("<TABLE border=0 bgcolor=#edeff4 color=#ffffff width=100%>" +
                                             "<td ALIGN={0}>" + "{1}:{2} ({3} likes) - at {4}" + "</td>" +
                                             "</tr>" +
                                             "<tr><td width=\"1\" bgcolor=#fffff ALIGN={0}>" + "</tr></td>" +
-                                            "</table>", args);
-            return theValue;
+                                            "</table>", TextAlignment, holder, WebUtility.HtmlEncode(Title), Likes, postCreateTime.ToString());
         }
     }
 }

@@ -74,8 +74,7 @@ namespace FBReader.Core {
     /// applies.
     /// </summary>
     public IEnumerable<IPost> GetPostsFromStakeholders(List<FacebookStakeholder> holders, bool unreadonly) {
-      List<FacebookStakeholder> holderstmp = holders;
-      IEnumerable<IPost> allposts = Search.PostsSearch.SearchInStakeholders(holderstmp, FilterText, PostType);
+      IEnumerable<IPost> allposts = Search.PostsSearch.SearchInStakeholders(holders, FilterText, PostType);
       if(unreadonly) allposts = allposts.Where(itm => itm.Read == false);
 
       return allposts.OrderByDescending(p => p.CreatedOrUpdatedDate);

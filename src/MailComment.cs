@@ -53,8 +53,6 @@ namespace FBReader.Core
 
         public string ToHTMLString()
         {
-            string commentHTML = string.Empty;
-
             // Unread comments get a tinted background so they stand out in the pane.
             string background = Read ? "ffffff" : "edeff4";
 
@@ -80,9 +78,7 @@ namespace FBReader.Core
                 appendTimeText = " (local time)";
             }
             // The message is HTML-encoded before it is inserted into the table markup.
-            commentHTML = string.Format("<table border=\"1\" bgcolor=#{0} cellpadding=\"5\" cellspacing=\"5\" width=\"100%\"><tr><td>{4}{1} ({2}{5})<br>{3}<br></td></tr></table>", background, fromprofilelink, timetodisplay, WebUtility.HtmlEncode(Message), pictureHTML, appendTimeText);
-
-            return commentHTML;
+            return string.Format("<table border=\"1\" bgcolor=#{0} cellpadding=\"5\" cellspacing=\"5\" width=\"100%\"><tr><td>{4}{1} ({2}{5})<br>{3}<br></td></tr></table>", background, fromprofilelink, timetodisplay, WebUtility.HtmlEncode(Message), pictureHTML, appendTimeText);
         }
 
         public override string ToString()

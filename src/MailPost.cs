@@ -138,11 +138,7 @@ namespace FBReader.Core
 
         private string CustomParticipantsList()
         {
-            StringBuilder participants = new StringBuilder();
-
-            participants.Append(string.Join(",", To));
-
-            return participants.ToString();
+            return string.Join(",", To);
         }
 
         public void AddComment(IMailComment comment)

@@ -43,7 +43,7 @@ namespace FBReader.Core
             // is shown without it.
             if( fbidItems.Count() == 2 )
             {
-                string link = string.Format( "{2}{0}&id={1}", fbidItems[1], fbidItems[0], "http://www.facebook.com/permalink.php?story_fbid=" );
+                string link = string.Format( "http://www.facebook.com/permalink.php?story_fbid={0}&id={1}", fbidItems[1], fbidItems[0] );
                 content.Append( "<table border=\"0\" cellpadding=\"5\" cellspacing=\"5\" width=\"100%\" " +
                     "font size=\"15\" color=\"ffffff\" bgcolor=\"336699\">"
                     + "<tr><td>" + HTMLElements.AddLink( "Link", link, "ffffff" ) + "</td></tr>"

@@ -24,24 +24,22 @@ namespace FBReader.Core
             // This orders nodes by unread news and wall feed count, highest first, and then by
             // name. Both nodes must be non-null and carry a FacebookStakeholder in Tag, or an
             // ArgumentException is thrown.
-            TreeNode tx = x;
-            TreeNode ty = y;
-            if (tx == null || ty == null)
+            if (x == null || y == null)
                 throw new ArgumentException("Objects are not of type TreeNode");
 
-            FacebookStakeholder fbSH1 = tx.Tag as FacebookStakeholder;
-            FacebookStakeholder fbSH2 = ty.Tag as FacebookStakeholder;
-            if (fbSH1 == null || fbSH2 == null)
+            FacebookStakeholder xHolder = x.Tag as FacebookStakeholder;
+            FacebookStakeholder yHolder = y.Tag as FacebookStakeholder;
+            if (xHolder == null || yHolder == null)
                 throw new ArgumentException("Tree Node Tags are not of type stakeHolders");
 
             // The return values are reversed so that a larger unread count sorts earlier. For
             // example, counts of 5 and 2 give -1, so the node with 5 comes first.
-            if (fbSH1.Posts.UnreadNewsAndWallFeedsPostsCount > fbSH2.Posts.UnreadNewsAndWallFeedsPostsCount)
+            if (xHolder.Posts.UnreadNewsAndWallFeedsPostsCount > yHolder.Posts.UnreadNewsAndWallFeedsPostsCount)
                 return -1;
-            else if (fbSH1.Posts.UnreadNewsAndWallFeedsPostsCount < fbSH2.Posts.UnreadNewsAndWallFeedsPostsCount)
+            else if (xHolder.Posts.UnreadNewsAndWallFeedsPostsCount < yHolder.Posts.UnreadNewsAndWallFeedsPostsCount)
                 return 1;
             else
-                return fbSH1.Name.CompareTo(fbSH2.Name);            
+                return xHolder.Name.CompareTo(yHolder.Name);            
         }
 
         #endregion
