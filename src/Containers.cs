@@ -732,7 +732,7 @@ namespace FBReader.Core
                     item.Read = true;
                 }
             }
-            var pagesNotifications = GetPagesNotificationsFromCache(true); ;
+            var pagesNotifications = GetPagesNotificationsFromCache(true);
             {
                 foreach (IRSSPost item in pagesNotifications)
                 {

@@ -728,7 +728,7 @@ namespace FBReader.Core
             {
                 DateTime? created = null;
                 string postID = string.Empty;
-                FacebookStakeholder owner = null; ;
+                FacebookStakeholder owner = null;
                 var tos = new List<FacebookStakeholder>();
                 string message = string.Empty;
                 DateTime update = new DateTime();
