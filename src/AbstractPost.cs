@@ -404,24 +404,24 @@ namespace FBReader.Core
             {
                 // Starts at ticks zero so either parsed date replaces it; the later of updated and
                 // created wins.
-                DateTime res = new DateTime(0);
+                DateTime newest = new DateTime(0);
 
                 if (!string.IsNullOrEmpty(this.Updated))
                 {
-                    res = this.Updated.ParseDate();
+                    newest = this.Updated.ParseDate();
                 }
 
                 if (!string.IsNullOrEmpty(this.Created))
                 {
                     var newcreate = this.Created.ParseDate();
 
-                    if (newcreate > res)
+                    if (newcreate > newest)
                     {
-                        res = newcreate;
+                        newest = newcreate;
                     }
                 }
 
-                return res;
+                return newest;
             }
         }
 

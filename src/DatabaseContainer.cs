@@ -1100,46 +1100,46 @@ namespace FBReader.Core
         /// </summary>
         public IEnumerable<IRSSPost> GetTopRSSFeedsPosts(bool unreadonly, int count = -1)
         {
-            var temp = new List<IRSSPost>(0);
+            var posts = new List<IRSSPost>(0);
             if (FeedsContainer != null)
-                temp.AddRange(FeedsContainer.GetAllFeedsPostsFromCache(unreadonly));
+                posts.AddRange(FeedsContainer.GetAllFeedsPostsFromCache(unreadonly));
 
             if (count == -1)
-                count = temp.Count;
+                count = posts.Count;
 
-            return temp.OrderByDescending(itm => itm.Date).Take(count).OrderBy(
+            return posts.OrderByDescending(itm => itm.Date).Take(count).OrderBy(
                     itm => itm.FeedName);
 
         }
 
         public IEnumerable<IRSSPost> GetTopNotifications(bool unreadonly, int count = -1)
         {
-            var temp = new List<IRSSPost>(0);
+            var posts = new List<IRSSPost>(0);
             if (Notifications != null)
-                temp.AddRange(Notifications.GetAllItemsFromCache(unreadonly).ToList());
+                posts.AddRange(Notifications.GetAllItemsFromCache(unreadonly).ToList());
 
             if (PagesNotifications != null)
-                temp.AddRange(PagesNotifications.SelectMany(itm => itm.GetAllItemsFromCache(unreadonly)));
+                posts.AddRange(PagesNotifications.SelectMany(itm => itm.GetAllItemsFromCache(unreadonly)));
 
             if (count == -1)
-                count = temp.Count;
+                count = posts.Count;
 
-            return temp.OrderByDescending(itm => itm.Date).Take(count).ToList();
+            return posts.OrderByDescending(itm => itm.Date).Take(count).ToList();
         }
 
         public IEnumerable<IRSSPost> GetTopNotificationsForSystemNotification(bool unreadonly, int count = -1)
         {
-            var temp = new List<IRSSPost>(0);
+            var posts = new List<IRSSPost>(0);
             if (Notifications != null)
-                temp.AddRange(Notifications.GetAllItemsFromCache(unreadonly).ToList());
+                posts.AddRange(Notifications.GetAllItemsFromCache(unreadonly).ToList());
 
             if (PagesNotifications != null)
-                temp.AddRange(PagesNotifications.SelectMany(itm => itm.GetAllItemsFromCache(unreadonly)));
+                posts.AddRange(PagesNotifications.SelectMany(itm => itm.GetAllItemsFromCache(unreadonly)));
 
             if (count == -1)
-                count = temp.Count;
+                count = posts.Count;
 
-            return temp.Where(itm => itm.DisplayedInSystemNotification == false).OrderByDescending(itm => itm.Date).Take(count).ToList();
+            return posts.Where(itm => itm.DisplayedInSystemNotification == false).OrderByDescending(itm => itm.Date).Take(count).ToList();
         }
 
         /// <summary>
